@@ -39,7 +39,7 @@ namespace DalroTo.Common.UIComponents.ObjectPicker
             scopeInitInfo.cbSize = (uint)Marshal.SizeOf(typeof(ObjectPickerTypes.DSOP_SCOPE_INIT_INFO));
             scopeInitInfo.pwzADsPath = null;
             scopeInitInfo.pwzDcName = null;
-            scopeInitInfo.hr = 0L;
+            scopeInitInfo.hr = 0;
         }
 
         /// <summary>

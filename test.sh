@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds the solution and runs every test: the net48 tests under Mono, the net10 tests under .NET,
+# all under a virtual X display.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build DalroTo.sln
+xvfb-run -a dotnet test DalroTo.sln --no-build "$@"
