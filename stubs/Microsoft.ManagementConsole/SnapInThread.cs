@@ -1,0 +1,93 @@
+// Stand-in for MMC: as in MMC, every snap-in instance runs on its own STA thread with a message
+// loop; the console window has one too.
+using System;
+using System.ComponentModel;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Microsoft.ManagementConsole.Internal
+{
+	public sealed class SnapInThread : ISynchronizeInvoke
+	{
+		readonly Thread thread;
+		Control marshal;
+
+		/// <summary>Exceptions thrown by posted calls and event handlers on this thread.</summary>
+		public static event Action<Exception> Error;
+
+		public SnapInThread(string name)
+		{
+			var ready = new ManualResetEvent(false);
+			thread = new Thread(() =>
+			{
+				Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+				Application.ThreadException += (s, e) => Report(e.Exception);
+				marshal = new Control();
+				marshal.CreateControl();
+				var handle = marshal.Handle;
+				ready.Set();
+				Application.Run();
+			});
+			thread.Name = name;
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			ready.WaitOne();
+		}
+
+		internal static void Report(Exception e)
+		{
+			System.Console.Error.WriteLine(e);
+			Error?.Invoke(e);
+		}
+
+		public bool InvokeRequired { get { return Thread.CurrentThread != thread; } }
+
+		public IAsyncResult BeginInvoke(Delegate method, object[] args) { return marshal.BeginInvoke(method, args); }
+
+		public object EndInvoke(IAsyncResult result) { return marshal.EndInvoke(result); }
+
+		public object Invoke(Delegate method, object[] args)
+		{
+			return InvokeRequired ? marshal.Invoke(method, args) : method.DynamicInvoke(args);
+		}
+
+		/// <summary>Runs the call on this thread and waits for it; its exception comes back here.</summary>
+		public void Run(System.Action action)
+		{
+			Run<object>(() => { action(); return null; });
+		}
+
+		public T Run<T>(Func<T> function)
+		{
+			if (!InvokeRequired)
+				return function();
+			T result = default(T);
+			Exception error = null;
+			marshal.Invoke((MethodInvoker)delegate
+			{
+				try { result = function(); }
+				catch (Exception e) { error = e; }
+			});
+			if (error != null)
+				throw new System.Reflection.TargetInvocationException(error.Message, error);
+			return result;
+		}
+
+		/// <summary>Queues the call on this thread without waiting.</summary>
+		public void Post(System.Action action)
+		{
+			marshal.BeginInvoke((MethodInvoker)delegate
+			{
+				try { action(); }
+				catch (Exception e) { Report(e); }
+			});
+		}
+
+		public void Stop()
+		{
+			if (thread.IsAlive)
+				marshal.BeginInvoke((MethodInvoker)Application.ExitThread);
+		}
+	}
+}
