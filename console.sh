@@ -4,4 +4,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 [ -f out/mmc.exe ] || dotnet build DalroTo.sln
+export MONO_CONFIG="$PWD/out/mono.config"
 exec mono out/mmc.exe "$@"

@@ -4,4 +4,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build DalroTo.sln
+export MONO_CONFIG="$PWD/out/mono.config"
 xvfb-run -a dotnet test DalroTo.sln --no-build "$@"

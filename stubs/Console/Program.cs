@@ -15,6 +15,7 @@ namespace Microsoft.ManagementConsole.Host
 			var state = Environment.GetEnvironmentVariable("DALROTO_STATE");
 			if (string.IsNullOrEmpty(state))
 				state = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dalroto");
+			DalroTo.StandIn.Win32.Register();
 			var consoleFile = args.Length > 0 ? args[0] : Path.Combine(state, "DalroTo.msc");
 			var engine = ConsoleEngine.Start(ConsoleEngine.FindSnapIns(AppDomain.CurrentDomain.BaseDirectory), consoleFile);
 			engine.WaitForExit();

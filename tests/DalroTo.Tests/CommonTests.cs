@@ -55,3 +55,54 @@ namespace DalroTo.Tests
 		}
 	}
 }
+
+namespace DalroTo.Tests
+{
+	using System.Linq;
+	using DalroTo.Common.UIComponents.ObjectPicker;
+
+	public class NativeStandInTests : StandInState
+	{
+		[Fact]
+		public void ComputerPickerReturnsTheChosenComputers()
+		{
+			DalroTo.StandIn.ObjectPicker.Choose("PRINTSRV1", "Print Servers");
+			var items = new ComputerPicker(false).ShowComputerPickerAD(System.IntPtr.Zero);
+			Assert.Equal(new[] { "PRINTSRV1", "Print Servers" }, items.Select(i => i.Name).ToArray());
+			Assert.Equal("LDAP://CN=PRINTSRV1,OU=Servers,DC=dalroto,DC=local", items[0].Path);
+			Assert.Equal("group", items[1].ClassName);
+		}
+
+		[Fact]
+		public void IPAddressControlPaints()
+		{
+			using (var form = new Form())
+			{
+				var box = new IPAddressControl { Text = "10.1.2.3" };
+				form.Controls.Add(box);
+				System.Exception error = null;
+				ThreadExceptionEventHandler handler = (s, e) => error = e.Exception;
+				Application.ThreadException += handler;
+				form.Show();
+				box.Refresh();
+				Application.DoEvents();
+				Application.ThreadException -= handler;
+				Assert.Null(error);
+				Assert.Equal(IPAddress.Parse("10.1.2.3"), box.Address);
+			}
+		}
+
+		[Fact]
+		public void CollapsiblePanelLaysOutItsHeader()
+		{
+			using (var form = new Form())
+			{
+				var panel = new CollapsiblePanel { Dock = DockStyle.Fill };
+				form.Controls.Add(panel);
+				form.Show();
+				Application.DoEvents();
+				Assert.True(panel.PanelHeaderHeight >= 24);
+			}
+		}
+	}
+}

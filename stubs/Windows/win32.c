@@ -1,0 +1,91 @@
+/* Stand-in for the Windows DLLs the project calls (kernel32, user32, gdi32, ole32, advapi32,
+ * comctl32), mapped in by the Mono configuration (dllmap.xml). Windows itself is the host that
+ * isn't here: memory handles are plain pointers, there is no window manager behind user32, gdi32
+ * answers for a 96 DPI screen, and COM class creation and service configuration are handed to
+ * managed callbacks (Win32.cs) that the console and the tests register. */
+#include <stdint.h>
+#include <stdlib.h>
+#include <string.h>
+#include <unistd.h>
+#include <sys/syscall.h>
+
+typedef int32_t HRESULT;
+typedef uint16_t WCHAR;
+
+/* kernel32: an HGLOBAL here is the memory itself. */
+void *GlobalLock(void *mem) { return mem; }
+int GlobalUnlock(void *mem) { return 1; }
+uint32_t GetCurrentThreadId(void) { return (uint32_t)syscall(SYS_gettid); }
+
+/* user32 and gdi32: no window manager answers; the desktop has a 96 DPI device context. */
+intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam) { return 0; }
+void *GetDesktopWindow(void) { return (void *)1; }
+void *GetWindowDC(void *hwnd) { return (void *)1; }
+int ReleaseDC(void *hwnd, void *hdc) { return 1; }
+void *GetStockObject(int object) { return 0; }
+int GetDeviceCaps(void *hdc, int index) { return index == 88 || index == 90 ? 96 : 0; }
+
+/* comctl32 */
+void InitCommonControls(void) { }
+
+/* ole32: classes come from the registered managed factory. */
+typedef HRESULT (*com_factory)(const void *clsid, const void *iid, void **object);
+static com_factory factory;
+void DalroToRegisterComFactory(com_factory callback) { factory = callback; }
+
+HRESULT CoCreateInstance(const void *clsid, void *outer, uint32_t context, const void *iid, void **object)
+{
+	*object = 0;
+	return factory ? factory(clsid, iid, object) : (HRESULT)0x80040154; /* REGDB_E_CLASSNOTREG */
+}
+
+typedef struct { uint32_t tymed; void *handle; void *release; } STGMEDIUM;
+void ReleaseStgMedium(STGMEDIUM *medium)
+{
+	if (medium->tymed == 1 /* TYMED_HGLOBAL */ && medium->handle)
+		free(medium->handle);
+	medium->handle = 0;
+}
+
+/* advapi32: a handle remembers the machine and the service; the start mode goes to the managed
+ * service table. */
+typedef int (*start_mode_setter)(const WCHAR *machine, const WCHAR *service, uint32_t start);
+static start_mode_setter set_start_mode;
+void DalroToRegisterStartModeSetter(start_mode_setter callback) { set_start_mode = callback; }
+
+typedef struct { WCHAR machine[256]; WCHAR service[256]; } SC_HANDLE_DATA;
+
+static void copy_wide(WCHAR *target, const WCHAR *source)
+{
+	int i = 0;
+	for (; source && source[i] && i < 255; i++)
+		target[i] = source[i];
+	target[i] = 0;
+}
+
+void *OpenSCManagerW(const WCHAR *machine, const WCHAR *database, uint32_t access)
+{
+	SC_HANDLE_DATA *handle = calloc(1, sizeof(SC_HANDLE_DATA));
+	copy_wide(handle->machine, machine);
+	return handle;
+}
+
+void *OpenServiceW(SC_HANDLE_DATA *manager, const WCHAR *name, uint32_t access)
+{
+	SC_HANDLE_DATA *handle;
+	if (!manager)
+		return 0;
+	handle = calloc(1, sizeof(SC_HANDLE_DATA));
+	memcpy(handle->machine, manager->machine, sizeof(handle->machine));
+	copy_wide(handle->service, name);
+	return handle;
+}
+
+int ChangeServiceConfigW(SC_HANDLE_DATA *service, uint32_t type, uint32_t start, uint32_t error_control,
+	const WCHAR *binary, const WCHAR *group, uint32_t *tag, const WCHAR *dependencies,
+	const WCHAR *user, const WCHAR *password, const WCHAR *display_name)
+{
+	if (!service || !set_start_mode)
+		return 0;
+	return start == 0xFFFFFFFF /* SERVICE_NO_CHANGE */ ? 1 : set_start_mode(service->machine, service->service, start);
+}
