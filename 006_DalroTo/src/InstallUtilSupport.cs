@@ -29,9 +29,9 @@ public class InstallUtilSupport : SnapInInstaller
 
 			// typelib information
 			regPath = @"HKEY_CLASSES_ROOT\TypeLib\{CC1D2F89-5E32-4def-95D4-1B31F8E00357}";
-			Registry.SetValue(regPath, string.Empty, RegistryValueKind.String);
+			Registry.SetValue(regPath, string.Empty, string.Empty, RegistryValueKind.String);
 			Registry.SetValue(regPath + @"\1.0", string.Empty, "INC 1.0 Type Library", RegistryValueKind.String);
-			Registry.SetValue(regPath + @"\1.0\0", string.Empty, RegistryValueKind.String);
+			Registry.SetValue(regPath + @"\1.0\0", string.Empty, string.Empty, RegistryValueKind.String);
 			Registry.SetValue(regPath + @"\1.0\0\win32", string.Empty, inpath, RegistryValueKind.String);
 			Registry.SetValue(regPath + @"\1.0\FLAGS", string.Empty, "0", RegistryValueKind.String);
 			Registry.SetValue(regPath + @"\1.0\HELPDIR", string.Empty, installPath, RegistryValueKind.String);

@@ -112,6 +112,9 @@ namespace Microsoft.ManagementConsole.Internal
 
 		void Report(Exception e)
 		{
+			while (e is TargetInvocationException && e.InnerException != null)
+				e = e.InnerException;
+			System.Console.Error.WriteLine(e);
 			lock (errors) errors.Add(e);
 			Window?.ShowStatus(e.Message);
 		}

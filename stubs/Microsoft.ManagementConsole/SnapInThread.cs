@@ -9,6 +9,11 @@ namespace Microsoft.ManagementConsole.Internal
 {
 	public sealed class SnapInThread : ISynchronizeInvoke
 	{
+		sealed class HiddenForm : Form
+		{
+			protected override void SetVisibleCore(bool value) { base.SetVisibleCore(false); }
+		}
+
 		readonly Thread thread;
 		Control marshal;
 
@@ -22,11 +27,12 @@ namespace Microsoft.ManagementConsole.Internal
 			{
 				Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
 				Application.ThreadException += (s, e) => Report(e.Exception);
-				marshal = new Control();
-				marshal.CreateControl();
+				// The thread's main form is never shown; it makes ExitThread end this thread's loop
+				// (Mono posts the quit message to the main form, else to the first UI thread).
+				marshal = new HiddenForm();
 				var handle = marshal.Handle;
 				ready.Set();
-				Application.Run();
+				Application.Run(new ApplicationContext((Form)marshal));
 			});
 			thread.Name = name;
 			thread.IsBackground = true;
@@ -37,7 +43,6 @@ namespace Microsoft.ManagementConsole.Internal
 
 		internal static void Report(Exception e)
 		{
-			System.Console.Error.WriteLine(e);
 			Error?.Invoke(e);
 		}
 

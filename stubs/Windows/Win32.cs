@@ -25,11 +25,9 @@ namespace DalroTo.StandIn
 		static ComFactory factory;
 		static StartModeSetter setter;
 
-		/// <summary>Registers the callbacks; the console does this at start, a test through the same call.</summary>
+		/// <summary>Registers the callbacks (of the calling application domain); the console does this at start, a test through the same call.</summary>
 		public static void Register()
 		{
-			if (factory != null)
-				return;
 			factory = CreateInstance;
 			setter = SetStartMode;
 			DalroToRegisterComFactory(factory);

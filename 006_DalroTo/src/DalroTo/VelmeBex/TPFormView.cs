@@ -35,7 +35,7 @@ namespace DalroTo.VelmeBex
 			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 66, "Leaved TPFormView::OnShow()", test );
 		}
 
-		protected virtual void OnShutdown( )
+		protected override void OnShutdown( SyncStatus status )
 		{
 			object[] test = new object[0];
 			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 74, "Entered TPFormView::OnShutdown()", test );

@@ -449,8 +449,8 @@ namespace DalroTo.VelmeBex
             }
             else if (!bIsMounted)
             {
-                EVTERIARegister.Instance.AddChildNode(guid, computer);
-                (sender as LinkLabel).Enabled = false;
+                if (EVTERIARegister.Instance.AddChildNode(guid, computer))
+                    (sender as LinkLabel).Enabled = false;
             }
 
             DbgLog.GetInstance().Log(DbgLog.LogLevel.Trace, "Leaved TPFormViewItem::linkLabel1_LinkClicked()");

@@ -144,6 +144,14 @@ namespace DalroTo.Common.Logging
 			}
 		}
 
+		/// <summary>
+		/// Writes to the default logger, without a file and line prefix.
+		/// </summary>
+		public void Log(DbgLog.LogLevel level, string strMessage, params object[] args)
+		{
+			InternalLog(level, NLogDefLoggerName, strMessage, args);
+		}
+
 		public void Trace(string strLoggerName, string strMessage, params object[] args)
 		{
 			InternalLog(LogLevel.Trace, strLoggerName, strMessage, args);

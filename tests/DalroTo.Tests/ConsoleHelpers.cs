@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.ManagementConsole;
+using Microsoft.ManagementConsole.Internal;
+
+namespace DalroTo.Tests
+{
+	/// <summary>
+	/// Runs a test in its own application domain, as MMC gives each console: the snap-ins' static
+	/// state and their remoting objects start fresh. The test must not capture variables.
+	/// </summary>
+	public static class Isolated
+	{
+		public static void Run(CrossAppDomainDelegate test)
+		{
+			var domain = AppDomain.CreateDomain("console", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				domain.DoCallBack(new Runner { Test = test }.Run);
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		[Serializable]
+		sealed class Runner
+		{
+			public CrossAppDomainDelegate Test;
+
+			/// <summary>A failure comes back as text: assertion exceptions do not cross domains.</summary>
+			public void Run()
+			{
+				try { Test(); }
+				catch (Exception e) { throw new InvalidOperationException(e.ToString()); }
+			}
+		}
+	}
+
+	/// <summary>Drives the dialogs that snap-ins show on their threads, as a user would.</summary>
+	public static class Dialogs
+	{
+		/// <summary>Waits until a dialog that matches is shown.</summary>
+		public static Form Wait(Func<Form, bool> match, int seconds = 20)
+		{
+			var end = DateTime.UtcNow.AddSeconds(seconds);
+			while (DateTime.UtcNow < end)
+			{
+				var form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.IsHandleCreated && f.Visible && match(f));
+				if (form != null)
+					return form;
+				Thread.Sleep(50);
+			}
+			throw new TimeoutException("No dialog appeared.");
+		}
+
+		public static T Wait<T>(int seconds = 20) where T : Form
+		{
+			return (T)Wait(f => f is T, seconds);
+		}
+
+		/// <summary>Runs an action on the dialog's thread.</summary>
+		public static void On(Form form, Action<Form> action)
+		{
+			form.Invoke((MethodInvoker)(() => action(form)));
+		}
+
+		/// <summary>The text of a message box (Mono's message box keeps it in a field).</summary>
+		public static string MessageText(Form box)
+		{
+			return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+		}
+
+		public static Form WaitMessageBox() { return Wait(f => f.GetType().Name == "MessageBoxForm"); }
+
+		public static void Close(Form form, DialogResult result)
+		{
+			On(form, f => { f.DialogResult = result; f.Close(); });
+		}
+	}
+
+	public static class ConsoleExtensions
+	{
+		public static ScopeNode Node(this ConsoleEngine engine, ScopeNode parent, string displayName)
+		{
+			return engine.Children(parent).FirstOrDefault(n => n.DisplayName == displayName);
+		}
+
+		/// <summary>Runs code on the thread of the snap-in that owns the node.</summary>
+		public static T Run<T>(this ConsoleEngine engine, ScopeNode node, Func<T> function)
+		{
+			return engine.ThreadOf(node.SnapIn).Run(function);
+		}
+
+		public static void Run(this ConsoleEngine engine, ScopeNode node, System.Action action)
+		{
+			engine.ThreadOf(node.SnapIn).Run(action);
+		}
+
+		/// <summary>Clicks a link label, as the user does.</summary>
+		public static void Click(LinkLabel link)
+		{
+			typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+		}
+
+		/// <summary>Waits until a condition holds, as the console's asynchronous updates arrive.</summary>
+		public static void WaitUntil(Func<bool> condition, int seconds = 20)
+		{
+			var end = DateTime.UtcNow.AddSeconds(seconds);
+			while (!condition())
+			{
+				if (DateTime.UtcNow > end)
+					throw new TimeoutException("The condition did not come true.");
+				Thread.Sleep(50);
+			}
+		}
+	}
+}
