@@ -3,6 +3,6 @@
 # all under a virtual X display.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build DalroTo.sln
+dotnet build DalroTo.sln -nodeReuse:false
 export MONO_CONFIG="$PWD/out/mono.config"
 xvfb-run -a dotnet test DalroTo.sln --no-build "$@"

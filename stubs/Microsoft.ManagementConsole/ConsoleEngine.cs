@@ -28,7 +28,8 @@ namespace Microsoft.ManagementConsole.Internal
 		readonly List<NamespaceSnapInBase> snapIns = new List<NamespaceSnapInBase>();
 		readonly Dictionary<NamespaceSnapInBase, SnapInThread> threads = new Dictionary<NamespaceSnapInBase, SnapInThread>();
 		readonly Dictionary<ScopeNode, List<NamespaceExtension>> attached = new Dictionary<ScopeNode, List<NamespaceExtension>>();
-		readonly Dictionary<ScopeNode, View> views = new Dictionary<ScopeNode, View>();
+		readonly Dictionary<Tuple<ScopeNode, int>, View> views = new Dictionary<Tuple<ScopeNode, int>, View>();
+		readonly Dictionary<ScopeNode, int> chosenViews = new Dictionary<ScopeNode, int>();
 		readonly Dictionary<View, Control> viewHosts = new Dictionary<View, Control>();
 		readonly List<Exception> errors = new List<Exception>();
 		readonly ManualResetEvent closed = new ManualResetEvent(false);
@@ -285,9 +286,24 @@ namespace Microsoft.ManagementConsole.Internal
 		/// <summary>Selects a node: builds its view once (IFormViewControl.Initialize, then OnInitialize) and shows it.</summary>
 		public View Select(ScopeNode node)
 		{
+			int index;
+			lock (treeLock)
+				index = chosenViews.TryGetValue(node, out index) ? index : node.ViewDescriptions.DefaultIndex;
+			return Select(node, index);
+		}
+
+		/// <summary>Shows another of the selected node's views (MMC's View menu).</summary>
+		public View SelectView(int index)
+		{
+			return Select(SelectedNode, index);
+		}
+
+		View Select(ScopeNode node, int index)
+		{
 			lock (selectLock)
 			{
-				if (SelectedNode == node)
+				int current;
+				if (SelectedNode == node && chosenViews.TryGetValue(node, out current) && current == index)
 					return SelectedView;
 				var old = SelectedView;
 				if (old != null)
@@ -297,7 +313,9 @@ namespace Microsoft.ManagementConsole.Internal
 				Control host = null;
 				if (node.SnapIn != null && node.ViewDescriptions.Count > 0)
 				{
-					SelectedView = ThreadOf(node.SnapIn).Run(() => ShowView(node));
+					lock (treeLock)
+						chosenViews[node] = index;
+					SelectedView = ThreadOf(node.SnapIn).Run(() => ShowView(node, index));
 					lock (treeLock)
 						host = viewHosts[SelectedView];
 				}
@@ -307,14 +325,15 @@ namespace Microsoft.ManagementConsole.Internal
 			}
 		}
 
-		View ShowView(ScopeNode node)
+		View ShowView(ScopeNode node, int index)
 		{
 			View view;
+			var key = Tuple.Create(node, index);
 			lock (treeLock)
-				views.TryGetValue(node, out view);
+				views.TryGetValue(key, out view);
 			if (view == null)
 			{
-				var description = node.ViewDescriptions[node.ViewDescriptions.DefaultIndex];
+				var description = node.ViewDescriptions[index];
 				view = (View)Activator.CreateInstance(description.ViewType ?? typeof(FormView));
 				view.ScopeNode = node;
 				view.SnapIn = node.SnapIn;
@@ -335,7 +354,7 @@ namespace Microsoft.ManagementConsole.Internal
 				host.Controls.Add(description_);
 				lock (treeLock)
 				{
-					views[node] = view;
+					views[key] = view;
 					viewHosts[view] = host;
 				}
 				view.Initialize(new AsyncStatus());

@@ -35,6 +35,18 @@ namespace Microsoft.ManagementConsole.Internal
 			file.DropDownItems.Add("&Save", null, (s, e) => Queue(engine.Save));
 			file.DropDownItems.Add("E&xit", null, (s, e) => Close());
 			menu.Items.Add(file);
+			var view = new ToolStripMenuItem("&View");
+			view.DropDownOpening += (s, e) =>
+			{
+				view.DropDownItems.Clear();
+				var node = engine.SelectedNode;
+				for (int i = 0; node != null && i < node.ViewDescriptions.Count; i++)
+				{
+					int index = i;
+					view.DropDownItems.Add(node.ViewDescriptions[i].DisplayName ?? string.Empty, null, (o, a) => Queue(() => engine.SelectView(index)));
+				}
+			};
+			menu.Items.Add(view);
 
 			var right = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel2 };
 			right.Panel1.Controls.Add(resultPane);

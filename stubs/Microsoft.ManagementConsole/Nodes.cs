@@ -52,7 +52,7 @@ namespace Microsoft.ManagementConsole
 		{
 			if (openSheet != null)
 				return false;
-			openSheet = new PropertySheet(title, this);
+			openSheet = new PropertySheet(title, null);
 			try
 			{
 				OnAddPropertyPages(openSheet.Pages);

@@ -58,9 +58,10 @@ namespace System.Management
 				object value = null;
 				if (property.Value.EndsWith("[]"))
 				{
-					var items = instance.Elements(property.Key).Select(e => e.Value).ToList();
-					if (items.Count > 0 || instance.Attribute("__" + property.Key) != null)
-						value = Convert(items.ToArray(), property.Value);
+					// As in WMI, an empty array reads back as null.
+					var items = instance.Elements(property.Key).Select(e => e.Value).ToArray();
+					if (items.Length > 0)
+						value = Convert(items, property.Value);
 				}
 				else if (instance.Attribute(property.Key) != null)
 					value = Convert(instance.Attribute(property.Key).Value, property.Value);
@@ -74,14 +75,12 @@ namespace System.Management
 			foreach (var property in obj.Types)
 			{
 				instance.SetAttributeValue(property.Key, null);
-				instance.SetAttributeValue("__" + property.Key, null);
 				instance.Elements(property.Key).Remove();
 				object value;
 				if (!obj.Values.TryGetValue(property.Key, out value) || value == null)
 					continue;
 				if (property.Value.EndsWith("[]"))
 				{
-					instance.SetAttributeValue("__" + property.Key, "array");
 					foreach (var item in (Array)value)
 						instance.Add(new XElement(property.Key, Text(item)));
 				}

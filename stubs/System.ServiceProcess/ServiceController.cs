@@ -69,7 +69,7 @@ namespace System.ServiceProcess
 			Use(true, service =>
 			{
 				var status = (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), (string)service.Attribute("status"));
-				if (status != from)
+				if (status != from && !(to == ServiceControllerStatus.Stopped && status == ServiceControllerStatus.Paused))
 					throw new InvalidOperationException(string.Format("Cannot {0} {1} service on computer '{2}'.", verb, ServiceName, MachineName), new Win32Exception(error));
 				if ((string)service.Attribute("startMode") == "Disabled" && to == ServiceControllerStatus.Running)
 					throw new InvalidOperationException(string.Format("Cannot {0} {1} service on computer '{2}'.", verb, ServiceName, MachineName), new Win32Exception(1058));

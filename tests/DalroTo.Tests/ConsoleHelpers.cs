@@ -121,3 +121,45 @@ namespace DalroTo.Tests
 		}
 	}
 }
+
+namespace DalroTo.Tests
+{
+	using System.Collections.Generic;
+
+	public static class Controls
+	{
+		/// <summary>The controls under a root that match, depth first.</summary>
+		public static IEnumerable<T> All<T>(Control root) where T : Control
+		{
+			foreach (Control child in root.Controls)
+			{
+				if (child is T)
+					yield return (T)child;
+				foreach (var inner in All<T>(child))
+					yield return inner;
+			}
+		}
+
+		public static T Named<T>(Control root, string name) where T : Control
+		{
+			return (T)root.Controls.Find(name, true).Single();
+		}
+
+		public static void Press(Control root, string text)
+		{
+			All<Button>(root).Single(b => b.Text == text).PerformClick();
+		}
+
+		/// <summary>Clicks the link (a task of a collapsible panel, say) with this text.</summary>
+		public static void ClickLink(Control root, string text)
+		{
+			ConsoleExtensions.Click(All<LinkLabel>(root).First(l => l.Text == text));
+		}
+
+		/// <summary>Chooses an item of a control's context menu.</summary>
+		public static void ContextMenu(Control control, string text)
+		{
+			control.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == text).PerformClick();
+		}
+	}
+}

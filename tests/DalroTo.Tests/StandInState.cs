@@ -20,6 +20,22 @@ namespace DalroTo.Tests
 
 		public string ConsoleFile { get { return Path.Combine(Folder, "DalroTo.msc"); } }
 
+		/// <summary>Sets a service's status (or removes the service, for null) in a machine's stand-in state.</summary>
+		public static void SetService(string machine, string name, string status)
+		{
+			var file = Path.Combine(Environment.GetEnvironmentVariable("DALROTO_STATE"), "machines", machine + ".xml");
+			if (!File.Exists(file))
+				new System.ServiceProcess.ServiceController(name, machine == "local" ? "." : machine).Refresh();
+			System.ServiceProcess.ServiceController.GetServices(machine == "local" ? "." : machine);
+			var document = System.Xml.Linq.XDocument.Load(file);
+			var service = System.Linq.Enumerable.Single(document.Root.Element("services").Elements("service"), e => (string)e.Attribute("name") == name);
+			if (status == null)
+				service.Remove();
+			else
+				service.SetAttributeValue("status", status);
+			document.Save(file);
+		}
+
 		public void Dispose()
 		{
 			try { Directory.Delete(Folder, true); }

@@ -78,9 +78,10 @@ namespace Dalroto.VelmeBex.BrinoTo
                         m_wmimethods.InsertStringSetupData( "KeepAliveTO", obj["KeepAliveTO"].ToString() );
                     }
 
-                    if( obj["IPList"].ToString() != localObj["IPList"].ToString() )
+                    string[] ipList = (string[])obj["IPList"] ?? new string[0];
+                    if( !System.Linq.Enumerable.SequenceEqual( ipList, (string[])localObj["IPList"] ?? new string[0] ) )
                     {
-                        m_wmimethods.InsertStringSetupData( "IPList", obj["IPList"].ToString() );
+                        m_wmimethods.InsertStringArraySetupData( "IPList", ipList );
                     }
                 }
             }
@@ -90,14 +91,12 @@ namespace Dalroto.VelmeBex.BrinoTo
         /// Makes the target's client list match the source: target entries missing from the source
         /// are deleted first, then source entries are edited or created.
         /// </summary>
-        private void CheckActiveSessions( ManagementObjectCollection activeSessions )
+        private void CheckActiveSessions( System.Collections.IEnumerable activeSessions )
         {
-            ManagementObjectCollection localData = m_wmimethods.GetInstances();
-
-            if( localData == null )
-            {
-                throw new TargetHostNotAccessibleException( null );
-            }
+            // A server without valid sessions answers with no result. The target was reached for
+            // its setup data already, so no result means an empty list on either side.
+            System.Collections.IEnumerable localData = (System.Collections.IEnumerable)m_wmimethods.GetInstances() ?? new ManagementObject[0];
+            activeSessions = activeSessions ?? new ManagementObject[0];
 
             foreach( ManagementObject localObj in localData )
             {

@@ -248,7 +248,7 @@ namespace Dalroto.VelmeBex.BrinoTo
                     this.GC_CLIENTCONN_EDIT.Text = obj2["ClientPort"].ToString();
                     // Entries from every returned object are appended to the list. The port boxes
                     // keep the values of the last object.
-                    string[] strArray = (string[])obj2["IPList"];
+                    string[] strArray = (string[])obj2["IPList"] ?? new string[0];
                     foreach (string str in strArray)
                     {
                         this.GC_IPADDRESSES_LIST.Items.Add(str);
@@ -345,7 +345,7 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.GC_IPADDRESSES_LIST.Sorting = SortOrder.Ascending;
             this.GC_IPADDRESSES_LIST.TabIndex = 2;
             this.GC_IPADDRESSES_LIST.UseCompatibleStateImageBehavior = false;
-            this.GC_IPADDRESSES_LIST.View = View.Details;
+            this.GC_IPADDRESSES_LIST.View = System.Windows.Forms.View.Details;
             this.GC_IPADDRESSES_LIST.SelectedIndexChanged += new EventHandler(this.GC_IPADDRESSES_LIST_SelectedIndexChanged);
             this.GC_IPADDRESSES_LIST.DoubleClick += new EventHandler(this.GC_IPADDRESSES_LIST_DoubleClick);
 

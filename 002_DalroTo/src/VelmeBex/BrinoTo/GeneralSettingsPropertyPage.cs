@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Management;
 using Microsoft.ManagementConsole;
-using ComponentDLL;
 
 namespace Dalroto.VelmeBex.BrinoTo
 {
@@ -42,7 +41,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 			try
 			{
 				IContentGenerator contentGenerator = (tpConnectNode.MainControl as MainResultPaneControl).ContentGenerator;
-				ArrayList bmcList = contentGenerator.Clients;
+				IClient[] bmcList = contentGenerator.Clients;
 
 				PropPageSettingsGeneralControl ctrl = (PropPageSettingsGeneralControl)this.Control;
 				if (ctrl != null)
@@ -100,7 +99,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 			// Update Client List
 			MainResultPaneControl mainResultPaneControl2 = ((TPConnectNode)(m_scopeNode)).MainControl as MainResultPaneControl;
 			IContentGenerator contentGenerator = mainResultPaneControl2.ContentGenerator;
-			ArrayList bmcList = contentGenerator.Clients; // Read Client List from Registry
+			IClient[] bmcList = contentGenerator.Clients; // Read Client List from Registry
 
 			// Now try to modify Ports
 			WMIResult setupSetResult = ((PropPageSettingsGeneralControl)(this.Control)).Persist(new WMIMethods(server));

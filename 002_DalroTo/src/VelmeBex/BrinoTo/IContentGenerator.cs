@@ -1,6 +1,24 @@
 namespace Dalroto.VelmeBex.BrinoTo
 {
 	/// <summary>
+	/// Names the kinds of content a generator can supply.
+	/// </summary>
+	public enum ContentType 
+	{
+		Clients,
+		TCPPortClient,
+		TCPPortServer,
+		AuthPrnSrvEnabled,
+		AuthPrnSrvList
+	}
+
+	/// <summary>
+	/// Lets callers get a fresh generator without knowing its concrete type.
+	/// </summary>
+	public delegate Dalroto.VelmeBex.BrinoTo.IContentGenerator
+		CreateNewContentGeneratorDelegate();
+
+	/// <summary>
 	/// Generic ContentGenerator interface. 
 	/// </summary>
     public interface IContentGenerator

@@ -217,6 +217,11 @@ namespace Dalroto.VelmeBex.BrinoTo
 			e.DrawDefault = true;
 		}
 
+		private void lvTPClients_DrawSubItem(System.Object sender, DrawListViewSubItemEventArgs e)
+		{
+			e.DrawDefault = true;
+		}
+
 		private void collapsibles_TaskClicked(DalroTo.Common.UIComponents.CollapsiblePanel sender, DalroTo.Common.UIComponents.CollapsiblePanel.Task task)
 		{
 			TPLocal.SetCurrentUICulture(false);
@@ -565,6 +570,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 			if (curScopeNode != null)
 			{
 				m_scopeNode = curScopeNode;
+				m_scopeNode.MainControl = this;
 
 				// The handler is added to a static event and is never removed in the code shown,
 				// so the event keeps a reference to this control.
@@ -907,7 +913,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 			ListViewItem.ListViewSubItem itmLastConnectionEndTime = p.SubItems.Add(Convert.ToString(lastConnectionEndTime));
 			itmLastConnectionEndTime.Tag = typeof(DateTime);
 
-			bool bAlive = ((c.StatusFlags & EClientStatusFlags.FlagAlive) != 0);
+			bool bAlive = ((c.StatusFlags & ClientStatus.Connected) != 0);
 			ListViewItem.ListViewSubItem itmAlive = p.SubItems.Add(Convert.ToString(bAlive));
 			itmAlive.Tag = bAlive;
 		}
@@ -957,10 +963,10 @@ namespace Dalroto.VelmeBex.BrinoTo
 				MessageBox.Show(ex.ToString());
 			}
 
-			// The client panel's task reuses the "Settings" icon. Tasks with id 1 (send
-			// configuration) are handled but none is added here.
+			// The client panel's task reuses the "Settings" icon.
 			AddTask(collapsibleClients, "ConfigConnections", "Settings", 0);
 			AddTask(collapsibleSettings, "Settings", null, 0);
+			AddTask(collapsibleSettings, "SendConfiguration", null, 1);
 			AddTask(collapsibleSettings, "RestartService", null, 2);
 			AddTask(collapsibleSettings, "Refresh", null, 3);
 

@@ -86,16 +86,16 @@ namespace Dalroto.VelmeBex.BrinoTo
                     ((TPConnectNode)this.ScopeNode).SetNew();
                     break;
                 case 2:
-                    this.ScopeNode.ShowPropertySheet("TPConnect Setup");
+                    ((TPConnectNode)this.ScopeNode).SetSetup();
                     break;
                 case 3:
                     // The picker result is given to SendConf, which splits it on ';' to get
                     // several servers.
-                    string szServerName = new ComputerPicker( true ).ShowComputerPicker( IntPtr.Zero )[0];
+                    string[] szServerNames = new ComputerPicker( true ).ShowComputerPicker( IntPtr.Zero );
                     
-                    if( szServerName != "" )
+                    if( szServerNames != null && szServerNames[0] != "" )
                     {
-                        SendConf( szServerName );
+                        SendConf( szServerNames[0] );
                     }
                     break;
                 default:

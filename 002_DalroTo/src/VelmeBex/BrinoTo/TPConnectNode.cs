@@ -31,6 +31,10 @@ namespace Dalroto.VelmeBex.BrinoTo
             //This Node has NodeProperties that will populate the result pane
             this.EnabledStandardVerbs = StandardVerbs.Properties;
             base.ViewDescriptions.Add(form);
+            MmcListViewDescription list = new MmcListViewDescription();
+            list.DisplayName = "TPUID";
+            list.ViewType = typeof(TPConnectListView);
+            base.ViewDescriptions.Add(list);
             base.ViewDescriptions.DefaultIndex = 0;
             m_New = false;
 
@@ -39,7 +43,19 @@ namespace Dalroto.VelmeBex.BrinoTo
 
         protected override void OnAddPropertyPages(PropertyPageCollection propertyPageCollection)
         {
-            propertyPageCollection.Add(new GeneralSettingsPropertyPage(this));
+            if (m_New)
+            {
+                propertyPageCollection.Add(new NewTPUIDPropPage(true, m_listView, m_server));
+            }
+            else if (m_Setup)
+            {
+                propertyPageCollection.Add(new GatewayConfigurationPropPage(m_server));
+                propertyPageCollection.Add(new SessionManagerPropPage(m_server));
+            }
+            else
+            {
+                propertyPageCollection.Add(new GeneralSettingsPropertyPage(this));
+            }
         }
 
         /// <summary>
@@ -73,6 +89,17 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.m_New = true;
             this.ShowPropertySheet("New TPUID");
             m_New = false;
+        }
+
+        /// <summary>
+        /// Shows the "TPConnect Setup" sheet (gateway and session manager pages); m_Setup is true
+        /// only while the sheet is being opened.
+        /// </summary>
+        public void SetSetup()
+        {
+            this.m_Setup = true;
+            this.ShowPropertySheet("TPConnect Setup");
+            m_Setup = false;
         }
 
         public void SetListView(TPConnectListView listView)
@@ -110,6 +137,7 @@ namespace Dalroto.VelmeBex.BrinoTo
         }
 
         private bool m_New;
+        private bool m_Setup;
 
         private TPConnectListView m_listView;
 
