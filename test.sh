@@ -5,4 +5,6 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build DalroTo.sln -nodeReuse:false
 export MONO_CONFIG="$PWD/out/mono.config"
+# Mono keeps the local machine's registry (HKLM) here; the tests get an empty one.
+export MONO_REGISTRY_PATH="$(mktemp -d)"
 xvfb-run -a dotnet test DalroTo.sln --no-build "$@"

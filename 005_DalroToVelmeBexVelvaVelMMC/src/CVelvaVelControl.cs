@@ -14,6 +14,17 @@ using DalroTo.Common.UIComponents;
 
 namespace DalroTo.VelmeBex.VelvaVelMMC
 {
+    /// <summary>
+    /// The tasks of the settings panel.
+    /// </summary>
+    public enum TaskTag
+    {
+        EditSettings,
+        SendConfig,
+        RestartService,
+        RefreshData
+    }
+
 	public class CVelvaVelControl : UserControl, IFormViewControl
 	{
         public CVelvaVelFormView m_TPFormView =  null;
@@ -50,6 +61,24 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
         private Label HeaderTextLBL;
         private Label EditSettingsLBL;
         private IContainer components;
+
+        public CVelvaVelControl()
+        {
+            InitializeComponent();
+
+            GarviNixSettingsListGroup = new ListViewGroup(Localization.GetInstance().GetResourceString("GROUP_NAME"));
+            TASK_ShowSettings = new CollapsiblePanel.Task(null, Localization.GetInstance().GetResourceString("EDIT_SETTINGS"), TaskTag.EditSettings);
+            TASK_SendConfig = new CollapsiblePanel.Task(null, Localization.GetInstance().GetResourceString("SEND_CONF"), TaskTag.SendConfig);
+            TASK_RestartService = new CollapsiblePanel.Task(null, Localization.GetInstance().GetResourceString("RESTART_SERVICE"), TaskTag.RestartService);
+            TASK_RefreshAll = new CollapsiblePanel.Task(null, Localization.GetInstance().GetResourceString("CONTEXTMENU_ResultPaneRefresh"), TaskTag.RefreshData);
+            COLLPANEL_EditSettings.AddTask(TASK_ShowSettings);
+            COLLPANEL_EditSettings.AddTask(TASK_SendConfig);
+            COLLPANEL_EditSettings.AddTask(TASK_RestartService);
+            COLLPANEL_EditSettings.AddTask(TASK_RefreshAll);
+
+            // No data is loaded yet.
+            listView.Tag = false;
+        }
 
         public void Initialize(FormView parentSelectionFormView)
         {
@@ -302,7 +331,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             }
         }
 
-        public override void Refresh()
+        public new void Refresh()
         {
             RefreshDataWithProgress(null);
             RefreshListView();
@@ -503,11 +532,11 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                                 listView.Items[0].Focused = true;
                                 listView.Items[0].Selected = true; 
                             }
-                            m_SelectedItem = item.SubItems[2].Text;
+                            m_SelectedItem = string.Empty;
                         }
                         else
                         {
-                            m_SelectedItem = string.Empty;
+                            m_SelectedItem = item.SubItems[2].Text;
                         }
                     }
                     else
@@ -808,6 +837,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             resources.ApplyResources(this.listView, "listView");
             this.listView.AccessibleRole = AccessibleRole.List;
             this.listView.BorderStyle = BorderStyle.FixedSingle;
+            this.listView.Columns.AddRange(new ColumnHeader[] { this.Header_Icon, this.Header_Name, this.Header_Values });
             this.listView.FullRowSelect = true;
             this.listView.HeaderStyle = ColumnHeaderStyle.None;
             this.listView.HideSelection = false;
@@ -817,7 +847,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             this.listView.Name = "listView";
             this.listView.SmallImageList = this.imageList1;
             this.listView.UseCompatibleStateImageBehavior = false;
-            this.listView.View = View.Details;
+            this.listView.View = System.Windows.Forms.View.Details;
             this.listView.ItemActivate += new EventHandler(this.listView_ItemActivate);
             this.listView.SelectedIndexChanged += new EventHandler(this.listView_SelChange);
             this.listView.MouseUp += new MouseEventHandler(this.LISTVIEW_EditSetting_MouseUp);

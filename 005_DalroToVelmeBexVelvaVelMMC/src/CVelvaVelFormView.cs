@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
-using DalroTo.Printcreator.Common;
 using DalroTo.Common;
 using DalroTo.VelmeBex.AppearanceManager.MMC;
 using DalroTo.Common.UIComponents.ObjectPicker;
@@ -74,7 +73,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                                                   Localization.GetInstance()
                                                               .GetResourceString("FAIL_SEND_CONF") + "\n\n" + m_failedServer);
                     }
-                    else
+                    else if (!m_wasCanceled)
                     {
                         MessageBox.Show(Localization.GetInstance().GetResourceString("SEND_SUCCESS"),
                                         Localization.GetInstance().GetResourceString("MESSAGEBOX_Header"),
@@ -144,13 +143,13 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                                                         (int)CAppearanceFormView.IconsActions.eIcon_RefreshServer));
                 _action_id_to_index.Add(actions.restart_tlpdaemon, index);
 
-                // Restarting the daemon on its own is offered only when the backend HA mode is not
-                // single.
+                ((CVelvaVelNode)ScopeNode).TriggerRefreshEvent(null);
+
+                // Restarting the daemon on its own is offered only when the backend HA mode is
+                // enabled; the mode is known once the refresh above has loaded the settings.
                 configure_action_item(actions.restart_tlpdaemon,
                                       ((CVelvaVelControl)m_VelvaVelControl).GetBackendHAMode()
-                                        != VelvaVelConfiguration.backend_ha_modes.bhm_single);
-
-                ((CVelvaVelNode)ScopeNode).TriggerRefreshEvent(null);
+                                        != VelvaVelConfiguration.backend_ha_modes.disabled);
                 CDbgLog.GetInstance().Log("VelvaVelFormView.cpp", 74, LogLevel.Info, "Done initializing FormView");
         }
 
@@ -324,6 +323,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                 }
                 catch (Exception ex)
                 {
+                    m_failedServer += item.Name + "\n";
                     CDbgLog.GetInstance().Log("VelvaVelFormView.cpp", 271, LogLevel.Error, ex.Message);
                 }
 
@@ -373,7 +373,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                 // for this purpose when a full service reconfiguration is already due.
                 var restart_garvinix = !restart_service && want_listen_port != config_data.GarvinixListenPort;
 
-                if (restart_garvinix || restart_service)
+                if ((restart_garvinix || restart_service) && !e.Cancel)
                 {
                     //
                     // step 3: ask if we want to continue ha modes update when mode or other service settings change

@@ -48,7 +48,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             Control = editSettingsControl;
         }
 
-        public override void OnCancel()
+        protected override void OnCancel()
         {
         }
 

@@ -169,7 +169,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                 // after a failed create, or any key without full access, makes the store fail
                 // before any value is written.
                 if (!KeyExists(WMIRegistry.HKEY_LOCAL_MACHINE, @"SOFTWARE\DalroTo" + @"\VelvaVel", "Service")
-                    || CheckRegAccess(WMIRegistry.HKEY_LOCAL_MACHINE, @"SOFTWARE\DalroTo" + @"\VelvaVel" + @"\" + @"Service", AccessCheckFlags.FULL_ACCESS) != AccessCheckResult.GRANTED)
+                    || CheckRegAccess(WMIRegistry.HKEY_LOCAL_MACHINE, @"SOFTWARE\DalroTo" + @"\VelvaVel" + @"\" + @"Service", AccessCheckFlags.FULL_ACCESS) != Accessibility.granted)
                 {
                     Object[] args = { @"SOFTWARE\DalroTo" + @"\VelvaVel" + @"\" + @"Service", Marshal.GetLastWin32Error() };
                     CDbgLog.GetInstance().Log("VelvaVelConfiguration.cpp", 136, LogLevel.ELL_ERR, "Root key '{0}' is inaccessible. Error: 0x{1:X}", args);

@@ -15,6 +15,10 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
     /// </summary>
     public class WMIRegistry
     {
+        /// <summary>
+        /// hDefKey of HKEY_LOCAL_MACHINE (0x80000002).
+        /// </summary>
+        public const int HKEY_LOCAL_MACHINE = unchecked((int)0x80000002);
 
         /// <summary>
         /// The constructor performs no registry operation, and each method below builds fresh

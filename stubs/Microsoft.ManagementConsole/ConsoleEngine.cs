@@ -35,7 +35,7 @@ namespace Microsoft.ManagementConsole.Internal
 		readonly ManualResetEvent closed = new ManualResetEvent(false);
 		readonly object treeLock = new object(), selectLock = new object();
 		int syncPending;
-		bool closing;
+		bool loaded, closing;
 
 		public ScopeNode Root { get; private set; }
 		public ScopeNode Computer { get; private set; }
@@ -164,6 +164,7 @@ namespace Microsoft.ManagementConsole.Internal
 					thread.Stop();
 				}
 			}
+			loaded = true;
 			Sync();
 		}
 
@@ -236,7 +237,7 @@ namespace Microsoft.ManagementConsole.Internal
 		/// <summary>Attaches extensions to the nodes of the types they extend, then redraws the window.</summary>
 		void Sync()
 		{
-			if (closing)
+			if (!loaded || closing)
 				return;
 			lock (attached)
 			{
@@ -352,6 +353,9 @@ namespace Microsoft.ManagementConsole.Internal
 					host.Controls.Add(view.ViewControl);
 				}
 				host.Controls.Add(description_);
+				// The window handles are made here, so that the view's controls live on this
+				// thread once the console window shows them.
+				host.CreateControl();
 				lock (treeLock)
 				{
 					views[key] = view;
@@ -413,6 +417,8 @@ namespace Microsoft.ManagementConsole.Internal
 		/// <summary>Runs an action of the actions pane on its snap-in's thread and waits for it.</summary>
 		public void Trigger(Action action)
 		{
+			if (!action.Enabled)
+				throw new InvalidOperationException(action.DisplayName + " is disabled.");
 			var node = SelectedNode;
 			var view = SelectedView;
 			if (NodeActions.Contains(action))
@@ -498,8 +504,14 @@ namespace Microsoft.ManagementConsole.Internal
 					Save();
 				closing = true;
 			}
+			if (Window != null)
+				UiThread.Run(() => Window.ShowViewNow(null));
 			foreach (var pair in views.ToArray())
-				TryRun(pair.Value.SnapIn, () => pair.Value.Shutdown(new SyncStatus()));
+				TryRun(pair.Value.SnapIn, () =>
+				{
+					pair.Value.Shutdown(new SyncStatus());
+					viewHosts[pair.Value].Dispose();
+				});
 			foreach (var snapIn in snapIns.ToArray())
 				TryRun(snapIn, () => snapIn.Shutdown(new AsyncStatus()));
 			foreach (var thread in threads.Values)

@@ -98,12 +98,14 @@ namespace Microsoft.ManagementConsole.Internal
 
 		internal void ShowView(Control host)
 		{
-			BeginInvoke((MethodInvoker)(() =>
-			{
-				resultPane.Controls.Clear();
-				if (host != null)
-					resultPane.Controls.Add(host);
-			}));
+			BeginInvoke((MethodInvoker)(() => ShowViewNow(host)));
+		}
+
+		internal void ShowViewNow(Control host)
+		{
+			resultPane.Controls.Clear();
+			if (host != null)
+				resultPane.Controls.Add(host);
 		}
 
 		/// <summary>Redraws the tree and the actions pane from the engine's model, once per burst of changes.</summary>

@@ -14,6 +14,17 @@ namespace Microsoft.ManagementConsole.Internal
 			protected override void SetVisibleCore(bool value) { base.SetVisibleCore(false); }
 		}
 
+		sealed class ThreadContext : SynchronizationContext
+		{
+			readonly SnapInThread thread;
+
+			public ThreadContext(SnapInThread thread) { this.thread = thread; }
+
+			public override void Post(SendOrPostCallback callback, object state) { thread.marshal.BeginInvoke(callback, state); }
+			public override void Send(SendOrPostCallback callback, object state) { thread.marshal.Invoke(callback, state); }
+			public override SynchronizationContext CreateCopy() { return this; }
+		}
+
 		readonly Thread thread;
 		Control marshal;
 
@@ -26,6 +37,10 @@ namespace Microsoft.ManagementConsole.Internal
 			thread = new Thread(() =>
 			{
 				Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+				// Work that snap-ins hand to background workers comes back to this thread. (Mono's
+				// own context sends everything to one thread, so controls must not install it.)
+				WindowsFormsSynchronizationContext.AutoInstall = false;
+				SynchronizationContext.SetSynchronizationContext(new ThreadContext(this));
 				Application.ThreadException += (s, e) => Report(e.Exception);
 				// The thread's main form is never shown; it makes ExitThread end this thread's loop
 				// (Mono posts the quit message to the main form, else to the first UI thread).

@@ -15,7 +15,7 @@ namespace DalroTo.Tests
 		static ConsoleEngine StartConsole()
 		{
 			DalroTo.StandIn.Win32.Register();
-			return ConsoleEngine.Start(new[] { typeof(BrinoTo) }, null);
+			return ConsoleEngine.Start(new[] { typeof(BrinoTo) }, null, false);
 		}
 
 		static ScopeNode Node(ConsoleEngine engine) { return engine.Node(engine.Computer, "Connection Service"); }

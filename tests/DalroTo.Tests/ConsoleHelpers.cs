@@ -50,9 +50,16 @@ namespace DalroTo.Tests
 			var end = DateTime.UtcNow.AddSeconds(seconds);
 			while (DateTime.UtcNow < end)
 			{
-				var form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.IsHandleCreated && f.Visible && match(f));
-				if (form != null)
-					return form;
+				try
+				{
+					var form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.IsHandleCreated && f.Visible && match(f));
+					if (form != null)
+						return form;
+				}
+				catch (InvalidOperationException)
+				{
+					// Another thread opened or closed a form meanwhile.
+				}
 				Thread.Sleep(50);
 			}
 			throw new TimeoutException("No dialog appeared.");

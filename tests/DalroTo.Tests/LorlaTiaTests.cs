@@ -64,7 +64,7 @@ namespace DalroTo.Tests
 		{
 			DalroTo.StandIn.Win32.Register();
 			var file = Path.Combine(Environment.GetEnvironmentVariable("DALROTO_STATE"), "DalroTo.msc");
-			return ConsoleEngine.Start(new[] { typeof(TPSnapIn) }, file);
+			return ConsoleEngine.Start(new[] { typeof(TPSnapIn) }, file, false);
 		}
 
 		static TPFormViewItem[] Items(ConsoleEngine engine, TPFormView view)
