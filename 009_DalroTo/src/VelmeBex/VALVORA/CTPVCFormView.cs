@@ -205,8 +205,8 @@ namespace DalroTo.VelmeBex.VALVORA
 
 		protected override void OnShow()
 		{
-			// This adds Print to the verbs already enabled and leaves the others unchanged.
-			ScopeNode.EnabledStandardVerbs |= StandardVerbs.Print;
+			// This adds Refresh to the verbs already enabled and leaves the others unchanged.
+			ScopeNode.EnabledStandardVerbs |= StandardVerbs.Refresh;
 		}
 
 		protected override void OnHide()

@@ -10,6 +10,7 @@ using System.Text;
 using System.Security.Principal;
 using Microsoft.ManagementConsole.Advanced;
 using DalroTo.Common;
+using DalroTo.Common.Localization;
 
 namespace DalroTo.VelmeBex.VALVORA
 {
