@@ -1,9 +1,10 @@
 /* Stand-in for the Windows DLLs the project calls (kernel32, user32, gdi32, ole32, advapi32,
- * comctl32), mapped in by the Mono configuration (dllmap.xml). Windows itself is the host that
+ * comctl32, and the product's TPSvc.dll), mapped in by the Mono configuration (dllmap.xml). Windows itself is the host that
  * isn't here: memory handles are plain pointers, there is no window manager behind user32, gdi32
  * answers for a 96 DPI screen, and COM class creation and service configuration are handed to
  * managed callbacks (Win32.cs) that the console and the tests register. */
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
@@ -88,4 +89,53 @@ int ChangeServiceConfigW(SC_HANDLE_DATA *service, uint32_t type, uint32_t start,
 	if (!service || !set_start_mode)
 		return 0;
 	return start == 0xFFFFFFFF /* SERVICE_NO_CHANGE */ ? 1 : set_start_mode(service->machine, service->service, start);
+}
+
+/* TPSvc.dll (interface version 38): the database file of older versions, kept as the UTF-16 text
+ * it is given. Paths are taken as ASCII. */
+int TPADLLGetVersion(void) { return 38; }
+
+static FILE *open_narrow(const WCHAR *path, const char *mode)
+{
+	char narrow[4096];
+	int i = 0;
+	for (; path && path[i] && i < 4095; i++)
+		narrow[i] = (char)path[i];
+	narrow[i] = 0;
+	return fopen(narrow, mode);
+}
+
+int TPADLLReadDatabase(WCHAR *buffer, int *len, const WCHAR *path)
+{
+	FILE *file = open_narrow(path, "rb");
+	long chars;
+	if (!file)
+		return 2; /* ERROR_FILE_NOT_FOUND */
+	fseek(file, 0, SEEK_END);
+	chars = ftell(file) / 2;
+	fseek(file, 0, SEEK_SET);
+	if (!buffer)
+		*len = (int)chars + 1;
+	else
+	{
+		if (chars > *len - 1)
+			chars = *len - 1;
+		chars = (long)fread(buffer, 2, chars, file);
+		buffer[chars] = 0;
+	}
+	fclose(file);
+	return 0;
+}
+
+int TPADLLWriteDatabase(const WCHAR *data, const WCHAR *path)
+{
+	FILE *file = open_narrow(path, "wb");
+	size_t chars = 0;
+	if (!file)
+		return 3; /* ERROR_PATH_NOT_FOUND */
+	while (data && data[chars])
+		chars++;
+	fwrite(data, 2, chars, file);
+	fclose(file);
+	return 0;
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
-using DalroTo.MMC.AutoConnect.Data.Retriever.Toolbox;
 using DalroTo.MMC.AutoConnect.Data.Tools;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
@@ -187,8 +186,8 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 
         private ManagementClass GetWmiClass(ClassType classType)
         {
-            // Uses "." for the local machine when no server has been queried yet.
-            return new ManagementClass(new ManagementPath($@"\\{ServerName ?? "."}\ROOT\{ClassToNamespace(classType)}:{ClassToString(classType)}"));
+            // Uses "." for the local machine (no or an empty name) when no server has been queried yet.
+            return new ManagementClass(new ManagementPath($@"\\{(string.IsNullOrEmpty(ServerName) ? "." : ServerName)}\ROOT\{ClassToNamespace(classType)}:{ClassToString(classType)}"));
         }
 
         public virtual string RetrieveDatabaseStructure()

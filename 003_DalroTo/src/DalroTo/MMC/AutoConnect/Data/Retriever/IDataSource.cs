@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.MMC.AutoConnect.Data.Tools;
-using EVTERIA.Definitions;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
 {

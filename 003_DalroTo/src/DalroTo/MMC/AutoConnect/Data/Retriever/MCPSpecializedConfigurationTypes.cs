@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel.Channels;
-using EVTERIA.Definitions;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
 {

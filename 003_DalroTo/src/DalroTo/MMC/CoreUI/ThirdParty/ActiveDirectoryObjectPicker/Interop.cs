@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using DSOP_FILTER_FLAGS = DalroTo.Common.UIComponents.ObjectPicker.ObjectPickerTypes.DSOP_FILTER_FLAGS;
+using DSOP_INIT_INFO = DalroTo.Common.UIComponents.ObjectPicker.ObjectPickerTypes.DSOP_INIT_INFO;
 
 namespace DalroTo.MMC.CoreUI.ThirdParty.ActiveDirectoryObjectPicker
 {

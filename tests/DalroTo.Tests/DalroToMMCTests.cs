@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Threading;
+using System.Windows.Forms;
+using DalroTo.MMC.AutoConnect.Data;
+using DalroTo.MMC.AutoConnect.Data.Models;
+using DalroTo.MMC.CoreUI.Tools;
+using DalroTo.MMC.CoreUI.UserControls;
+using Xunit;
+
+namespace DalroTo.Tests
+{
+	public class DalroToMMCTests : StandInState
+	{
+		static Target Printer(string name) { return new Target { SessionPrinterName = name, TargetString = @"\\" + Environment.MachineName + @"\" + name }; }
+
+		[Fact]
+		public void TheDataModelMergesTargetGroupsIntoTheWmiDatabase()
+		{
+			var model = new AutoConnectDataModel(Environment.MachineName);
+			model.Value = new RootEntity { TargetList = { new TargetGroup { Id = "{g1}", Name = "Floor1", Targets = new List<Target> { new Target { Id = "{t1}", SessionPrinterName = "Accounting" } } } } };
+
+			model.UpdateTargetGroups(new[]
+			{
+				new TargetGroup { Name = "Floor1", Targets = new List<Target> { Printer("Accounting"), Printer("Reception") } },
+				new TargetGroup { Name = "Floor2", Targets = new List<Target> { Printer("Reception") } }
+			});
+
+			var groups = new AutoConnectDataModel(Environment.MachineName).Value.TargetList;
+			Assert.Equal(new[] { "Floor1", "Floor2" }, groups.Select(g => g.Name));
+			Assert.Equal("{g1}", groups[0].Id);
+			Assert.Equal("{t1}", groups[0].Targets[0].Id);
+			Assert.Equal(38, groups[0].Targets[1].Id.Length);
+			Assert.Equal(38, groups[1].Id.Length);
+			Assert.Equal(new object[] { 1, 1, "Generic PCL 6", "Floor 1" }, new object[] { groups[0].Targets[0].Color, groups[0].Targets[0].Duplex, groups[0].Targets[0].PrinterModel, groups[0].Targets[0].PrinterLocation });
+			Assert.Equal(0, groups[0].Targets[1].Color);
+		}
+
+		[Fact]
+		public void TheFileDatabaseIsWrittenForOlderVersionsThroughTPSvc()
+		{
+			var path = Path.Combine(Folder, "autoconnect.db");
+			var model = new AutoConnectDataModel(null, false);
+			model.DataSource.DatabaseLocation = path;
+			model.Value = new RootEntity { TargetList = { new TargetGroup { Id = "{g1}", Name = "Floor1", Targets = new List<Target>() } } };
+
+			Assert.Contains("<Name>Floor1</Name>", System.Text.Encoding.Unicode.GetString(File.ReadAllBytes(path)));
+			File.Delete(path + ".2");
+			Assert.Equal("Floor1", model.Value.TargetList.Single().Name);
+		}
+
+		[Fact]
+		public void FuturesReportTheirResultAndAFailureToTheWaiter()
+		{
+			var reported = new List<object>();
+			var done = new ManualResetEvent(false);
+			var waiter = new TaskWaiter<Future<string>>((task, param) => { lock (reported) reported.Add(param + "=" + ((Future<string>)task).Value); }, () => done.Set());
+			waiter.Add(new Future<string, int>(n => "ok" + n, 1), "first");
+			waiter.Add(new Future<string, int>(n => { throw new InvalidOperationException(); }, 2), "second");
+			Assert.True(done.WaitOne(5000));
+			Assert.Equal(new[] { "first=ok1", "second=" }, reported.Cast<string>().OrderBy(s => s));
+		}
+
+		public class Row
+		{
+			[DisplayName("Client")] public string Client { get; set; }
+			[Browsable(false)] public string Hidden { get; set; }
+			[DisplayName("Queue name")] public string Queue { get; set; }
+		}
+
+		enum Kind { Rows }
+
+		class RowGrid : MappingGridView<Kind, BindingList<Row>, List<Row>>
+		{
+			protected override ResourceManager ResourceManager { get { return null; } }
+			protected override string UnitName { get { return "Tests"; } }
+			protected override string MachineDiscriminator { get { return "local"; } }
+			protected override List<Row> Clone(Enum type, List<Row> source) { return source.ToList(); }
+			protected override BindingList<Row> NewBindingSourceList(Kind type, List<Row> data) { return new BindingList<Row>(data); }
+			protected override IEnumerable<PropertyDescriptor> GetDefaultNewElementPropertyDescriptor(Kind type) { return TypeDescriptor.GetProperties(typeof(Row)).Cast<PropertyDescriptor>(); }
+			protected override bool IsColumnVisible(DataGridViewColumn col) { return true; }
+		}
+
+		[Fact]
+		public void TheMappingGridShowsTheBrowsablePropertiesInOrderWithTheirDisplayNames()
+		{
+			using (var form = new Form())
+			using (var grid = new RowGrid())
+			{
+				form.Controls.Add(grid);
+				form.CreateControl();
+				grid.ApplyDataSource(Kind.Rows, new List<Row> { new Row { Client = "CLIENT01", Queue = "Accounting" } });
+				Assert.True(grid.Initialized);
+				Assert.Equal(new[] { "Client", "Queue name" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
+				Assert.Equal("Accounting", grid[1, 0].Value);
+			}
+		}
+	}
+}
