@@ -104,10 +104,15 @@ namespace Microsoft.ManagementConsole.Internal
 			});
 		}
 
+		/// <summary>Ends the thread's loop and, from another thread, waits for the end (the console's
+		/// application domain can be unloaded only after it).</summary>
 		public void Stop()
 		{
-			if (thread.IsAlive)
-				marshal.BeginInvoke((MethodInvoker)Application.ExitThread);
+			if (!thread.IsAlive)
+				return;
+			marshal.BeginInvoke((MethodInvoker)Application.ExitThread);
+			if (InvokeRequired && !thread.Join(10000))
+				Report(new TimeoutException("The thread " + thread.Name + " did not end."));
 		}
 	}
 }

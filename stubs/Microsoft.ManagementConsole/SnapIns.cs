@@ -127,6 +127,16 @@ namespace Microsoft.ManagementConsole
 	[RunInstaller(false)]
 	public class SnapInInstaller : Installer
 	{
+		/// <summary>
+		/// Mono's Installer.Install runs neither OnBeforeInstall nor OnAfterInstall; they run here
+		/// around it, as on .NET.
+		/// </summary>
+		public override void Install(System.Collections.IDictionary stateSaver)
+		{
+			OnBeforeInstall(stateSaver);
+			base.Install(stateSaver);
+			OnAfterInstall(stateSaver);
+		}
 	}
 }
 

@@ -54,7 +54,12 @@ namespace DalroTo.Tests
 				{
 					var form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.IsHandleCreated && f.Visible && match(f));
 					if (form != null)
+					{
+						// Lets the first exposures of the new window pass: Mono's X11 driver handles
+						// them on whichever thread reads the X events, racing with edits.
+						Thread.Sleep(300);
 						return form;
+					}
 				}
 				catch (InvalidOperationException)
 				{

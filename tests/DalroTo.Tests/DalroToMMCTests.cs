@@ -57,11 +57,10 @@ namespace DalroTo.Tests
 		public void FuturesReportTheirResultAndAFailureToTheWaiter()
 		{
 			var reported = new List<object>();
-			var done = new ManualResetEvent(false);
-			var waiter = new TaskWaiter<Future<string>>((task, param) => { lock (reported) reported.Add(param + "=" + ((Future<string>)task).Value); }, () => done.Set());
+			var waiter = new TaskWaiter<Future<string>>((task, param) => { lock (reported) reported.Add(param + "=" + ((Future<string>)task).Value); });
 			waiter.Add(new Future<string, int>(n => "ok" + n, 1), "first");
 			waiter.Add(new Future<string, int>(n => { throw new InvalidOperationException(); }, 2), "second");
-			Assert.True(done.WaitOne(5000));
+			ConsoleExtensions.WaitUntil(() => { lock (reported) return reported.Count == 2; }, 5);
 			Assert.Equal(new[] { "first=ok1", "second=" }, reported.Cast<string>().OrderBy(s => s));
 		}
 

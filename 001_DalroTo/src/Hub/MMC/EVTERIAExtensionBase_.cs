@@ -11,7 +11,7 @@ using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
 using DalroTo.VelmeBex.INC;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
-using DalroTo.MMC.CoreUI.Localization;
+using DalroTo.Common.Localization;
 using DalroTo.MMC.CoreUI.Tools;
 
 namespace DalroTo.Hub.MMC
@@ -54,7 +54,7 @@ namespace DalroTo.Hub.MMC
         protected override void OnInitialize()
         {
             Log.Trace( MethodBase.GetCurrentMethod().Name + " ...Begin" );
-            LocalizationUtils.ResetCurrentUILanguage();
+            TPLocal.SetCurrentUICulture(false);
             base.OnInitialize();
 
             #region Add nodes to scope view

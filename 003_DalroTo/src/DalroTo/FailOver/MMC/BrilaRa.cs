@@ -19,7 +19,7 @@ using DalroTo.VelmeBex.INC;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 
 using DalroTo.MMC.CoreUI.Tools;
-using DalroTo.MMC.CoreUI.Localization;
+using DalroTo.Common.Localization;
 using System.Threading;
 
 namespace DalroTo.FailOver.MMC
@@ -154,17 +154,17 @@ namespace DalroTo.FailOver.MMC
         protected override void OnAfterInstall(System.Collections.IDictionary savedState)
         {
             base.OnAfterInstall(savedState);
-            LocalizationUtils.ResetCurrentUILanguage();
+            TPLocal.SetCurrentUICulture(false);
 
             // The display name, description and version are written only when the extended node
             // type has no registered Version. Otherwise the existing registration is left as it
             // is.
-            if (Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{C9296E3E-F649-4d14-A1FA-E22A34D5865C}", "Version", Microsoft.Win32.RegistryValueKind.String) == null)
+            if (Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{C9296E3E-F649-4d14-A1FA-E22A34D5865C}", "Version", null) == null)
             {
                 Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{614ED486-532E-451C-A886-3C5C4F1BE46D}", "NameString", Resources.MMC_ModulBasic, Microsoft.Win32.RegistryValueKind.String);
                 Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{614ED486-532E-451C-A886-3C5C4F1BE46D}", "Description", Resources.MMC_ModulDescriptionBasic, Microsoft.Win32.RegistryValueKind.String);
                 // Stores the assembly version as a string value.
-                Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{614ED486-532E-451C-A886-3C5C4F1BE46D}", "Version", System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, Microsoft.Win32.RegistryValueKind.String);
+                Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MMC\\SnapIns\\FX:{614ED486-532E-451C-A886-3C5C4F1BE46D}", "Version", System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(), Microsoft.Win32.RegistryValueKind.String);
 
                 // without this registry setting MMC displays the description area in an additional 'Actions' area on the left side
                 // this registry setting is necessary to suppress the additional area on the left side
@@ -237,7 +237,7 @@ namespace DalroTo.FailOver.MMC
         protected override void OnInitialize()
         {
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...Begin");
-            LocalizationUtils.ResetCurrentUILanguage();
+            TPLocal.SetCurrentUICulture(false);
             base.OnInitialize();
             bool bError = false;
             

@@ -36,7 +36,7 @@ namespace DalroTo.FailOver.MMC
 		/// has no such attribute. A member name not found on T makes FirstOrDefault yield null and
 		/// the attribute lookup then throws.
 		/// </summary>
-		public static string GetDisplayName<T>(string memberName)
+		public static string GetDisplayName<T>(this string memberName)
 		{
 			Log.Trace(MethodBase.GetCurrentMethod().Name + " ...Begin", "GetDisplayName");
 
@@ -75,7 +75,7 @@ namespace DalroTo.FailOver.MMC
 		/// Copies name and client list so a group can move from the load-balanced list to the
 		/// failover list when the mode changes.
 		/// </summary>
-		public static FailOverDataEntity ToFailOverDataEntity(LoadBalancedDataEntity loadDataEntity)
+		public static FailOverDataEntity ToFailOverDataEntity(this LoadBalancedDataEntity loadDataEntity)
 		{
 			return new FailOverDataEntity(loadDataEntity.Name)
 				{
@@ -102,7 +102,7 @@ namespace DalroTo.FailOver.MMC
 			return loadDateEntity;
 		}
 
-		public static LoadBalancedDataEntity ToLoadBalancedDataEntity(FailOverDataEntity failDataEntity)
+		public static LoadBalancedDataEntity ToLoadBalancedDataEntity(this FailOverDataEntity failDataEntity)
 		{
 			return new LoadBalancedDataEntity(failDataEntity.Name)
 				{

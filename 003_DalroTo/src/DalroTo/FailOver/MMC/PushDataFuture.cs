@@ -11,7 +11,7 @@ namespace DalroTo.FailOver.MMC
     /// </summary>
     public class PushDataFuture : Future<bool, Tuple<EntityDataType, RootDataEntity>>
     {
-        public PushDataFuture(WorkerDelegate<bool, Tuple<EntityDataType, RootDataEntity>> func, Tuple<EntityDataType, RootDataEntity> parameter)
+        public PushDataFuture(WorkerDelegate<bool, Tuple<EntityDataType, RootDataEntity>> func, Tuple<EntityDataType, RootDataEntity> parameter = null)
             : base(func, parameter)
         {
 

@@ -10,7 +10,7 @@ namespace DalroTo.FailOver.MMC
 	/// </summary>
 	public class RetrieveDataFuture : Future<RootDataEntity, string>
 	{
-		public RetrieveDataFuture(WorkerDelegate<RootDataEntity, string> func, string parameter) 
+		public RetrieveDataFuture(WorkerDelegate<RootDataEntity, string> func, string parameter = null) 
 			: base(func, parameter) 
 		{
 

@@ -1,5 +1,4 @@
 using DalroTo.FailOver.MMC.Data;
-using DalroTo.MMC.SnapIn;
 namespace DalroTo.FailOver.MMC
 {
 	// -----------------------------------------------------------------------

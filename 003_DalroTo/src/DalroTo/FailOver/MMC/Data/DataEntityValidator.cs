@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DalroTo.FailOver.MMC.Data.Bindings;
-using DalroTo.FailOver.MMC.ObjectTypes.Models;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.Types;
 
@@ -48,9 +47,9 @@ namespace DalroTo.FailOver.MMC.Data
             if (valType.Type >= ValidationType.KeyName && value != null && value.Contains(','))
             {
               if (data.CustomProperties.ContainsKey(propertyName))
-                data.CustomProperties[propertyName] = Tuple.New(ErrorIcon.Error, Resources.ERROR_InvalidChar);
+                data.CustomProperties[propertyName] = Tuple.New(ErrorIcon.Error, string.Format(Resources.ERROR_InvalidChar, ","));
               else
-                data.CustomProperties.Add(propertyName, Tuple.New(ErrorIcon.Error, Resources.ERROR_InvalidChar));
+                data.CustomProperties.Add(propertyName, Tuple.New(ErrorIcon.Error, string.Format(Resources.ERROR_InvalidChar, ",")));
               isDataOk = false;
               continue;
             }

@@ -1,24 +1,16 @@
 using System;
 using System.Timers;
 using System.Windows.Forms;
-using DalroTo.FailOver.MMC.Actions;
 using DalroTo.FailOver.MMC.Data.Bindings;
-using DalroTo.FailOver.MMC.Data.EqualityComparersForPropertyGrid;
-using DalroTo.FailOver.MMC.Extensions;
-using DalroTo.FailOver.MMC.Properties;
 using DalroTo.FailOver.MMC.SnapIn;
 using DalroTo.FailOver.MMC.SnapIn.Controls.NodeControls;
 using DalroTo.FailOver.MMC.SnapIn.Controls.SpecializedControls;
-using DalroTo.FailOver.MMC.UI.UserControls;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.MMC.AutoConnect.Data.Tools;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.ThirdParty.ActiveDirectoryObjectPicker;
 using DalroTo.MMC.CoreUI.Tools.ContainerExtensions;
 using DalroTo.MMC.CoreUI.Types;
-using EVTERIA.Definitions;
-using EVTERIA.Extensions.TL;
-using EVTERIA.Tools;
 
 
 #pragma warning disable CS0108	// hides inherited member; missing new keyword

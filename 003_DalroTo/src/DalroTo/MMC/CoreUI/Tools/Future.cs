@@ -6,7 +6,7 @@ namespace DalroTo.MMC.CoreUI.Tools
 	/// <summary>
 	/// A value that is computed elsewhere: Value waits until it is ready.
 	/// </summary>
-	public class Future<T> : IFuture
+	public abstract class Future<T> : IFuture, FutureThread.IWork
 	{
 		private readonly ManualResetEvent ready_ = new ManualResetEvent(false);
 		private T value_;
@@ -25,6 +25,8 @@ namespace DalroTo.MMC.CoreUI.Tools
 			}
 		}
 
+		public abstract void Work();
+
 		protected void SetValue(T value)
 		{
 			value_ = value;
@@ -38,21 +40,50 @@ namespace DalroTo.MMC.CoreUI.Tools
 	/// </summary>
 	public class Future<TOut, TIn> : Future<TOut>
 	{
+		private readonly WorkerDelegate<TOut, TIn> func_;
+		private readonly TIn param_;
+
 		public Future(WorkerDelegate<TOut, TIn> func, TIn param)
 		{
-			ThreadPool.QueueUserWorkItem(state =>
+			func_ = func;
+			param_ = param;
+			FutureThread.Start(this);
+		}
+
+		public override void Work()
+		{
+			TOut result = default(TOut);
+			try
 			{
-				TOut result = default(TOut);
-				try
-				{
-					result = func(param);
-				}
-				catch (Exception ex)
-				{
-					Log.Err(ex, "The worker of a future failed.", "Future");
-				}
-				SetValue(result);
-			});
+				result = func_(param_);
+			}
+			catch (Exception ex)
+			{
+				Log.Err(ex, "The worker of a future failed.", "Future");
+			}
+			SetValue(result);
+		}
+	}
+
+	/// <summary>
+	/// Starts the work of a future on its own thread. Non-generic, since Mono fails to create
+	/// delegates to generic methods in an application domain made after another was unloaded.
+	/// </summary>
+	public static class FutureThread
+	{
+		public interface IWork
+		{
+			void Work();
+		}
+
+		public static void Start(object future)
+		{
+			new Thread(Run) { IsBackground = true, Name = "Future" }.Start(future);
+		}
+
+		private static void Run(object future)
+		{
+			((IWork)future).Work();
 		}
 	}
 }

@@ -13,8 +13,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 	{
 		private const int CAPTION_HEIGHT = 28;
 
-		private readonly FlowLayoutPanel caption_ = new FlowLayoutPanel { Dock = DockStyle.Top, Height = CAPTION_HEIGHT, WrapContents = false };
-		private readonly PictureBox toggle_ = new PictureBox { Size = new Size(16, 16), Margin = new Padding(3, 6, 3, 3), Visible = false };
+		private readonly Panel caption_ = new Panel { Dock = DockStyle.Top, Height = CAPTION_HEIGHT };
+		private readonly PictureBox toggle_ = new PictureBox { Dock = DockStyle.Left, Width = 22, SizeMode = PictureBoxSizeMode.CenterImage, Visible = false };
 		private readonly Panel body_ = new Panel { Dock = DockStyle.Fill };
 		private readonly FlowLayoutPanel buttonStrip_ = new FlowLayoutPanel
 		{
@@ -76,9 +76,14 @@ namespace DalroTo.MMC.CoreUI.UserControls
 
 		public string RegistrySubFolderName { get; set; }
 
+		/// <summary>
+		/// The caption control fills the caption line beside the collapse image.
+		/// </summary>
 		public void AddCaptionControl(Control control)
 		{
+			control.Dock = DockStyle.Fill;
 			caption_.Controls.Add(control);
+			control.BringToFront();
 		}
 
 		public void SetMainControl(Control control)

@@ -68,6 +68,10 @@ namespace DalroTo.MMC.CoreUI.UserControls
 		protected MappingGridView()
 		{
 			AutoGenerateColumns = false;
+			// Rows are added and removed through the binding list (the editors' buttons), not by
+			// the grid's own new-row line.
+			AllowUserToAddRows = false;
+			AllowUserToDeleteRows = false;
 			BorderStyle = BorderStyle.None;
 			BackgroundColor = MappingGridViewConstants.DefaultNoContentBackColor;
 			GridColor = MappingGridViewConstants.DefaultGridColor;

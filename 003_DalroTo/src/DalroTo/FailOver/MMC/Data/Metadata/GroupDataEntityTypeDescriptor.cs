@@ -1,4 +1,3 @@
-using DalroTo.MMC.CoreUI.CustomDataView;
 using System;
 using System.ComponentModel;
 

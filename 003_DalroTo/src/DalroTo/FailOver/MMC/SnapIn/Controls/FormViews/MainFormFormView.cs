@@ -38,9 +38,9 @@ namespace DalroTo.FailOver.MMC.SnapIn.Controls.FormViews
 
 		protected override void OnShow()
 		{
-	        // Rename is added to the scope node's verbs each time the view is shown; the OR keeps
+	        // Refresh is added to the scope node's verbs each time the view is shown; the OR keeps
 	        // any verbs already enabled.
-	        base.ScopeNode.EnabledStandardVerbs |= StandardVerbs.Rename;
+	        base.ScopeNode.EnabledStandardVerbs |= StandardVerbs.Refresh;
 		}
 
 		protected override byte[] OnGetSharedData(object selectionValue, WritableSharedDataItem item, SyncStatus status)

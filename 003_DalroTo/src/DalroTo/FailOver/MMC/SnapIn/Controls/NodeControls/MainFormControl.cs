@@ -9,7 +9,6 @@ using DalroTo.FailOver.MMC.Data;
 using DalroTo.FailOver.MMC.SnapIn.Controls.FormViews;
 using DalroTo.FailOver.MMC.SnapIn.Controls.SpecializedControls;
 using DalroTo.FailOver.MMC.SnapIn.Forms.Editing;
-using DalroTo.FailOver.MMC.SnapIn.Properties;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.UserControls;
@@ -564,6 +563,7 @@ namespace DalroTo.FailOver.MMC.SnapIn.Controls.NodeControls
             this.linkLabelRelatedResources.Size = new Size(64, 15);
             this.linkLabelRelatedResources.TabIndex = 3;
             this.linkLabelRelatedResources.TabStop = true;
+            this.linkLabelRelatedResources.Text = Resources.TEXT_Help;
             this.linkLabelRelatedResources.LinkClicked += new LinkLabelLinkClickedEventHandler(this.RelatedResources_LinkClicked);
             //
             // labelRelatedResources
@@ -575,6 +575,7 @@ namespace DalroTo.FailOver.MMC.SnapIn.Controls.NodeControls
             this.labelRelatedResources.Name = "labelRelatedResources";
             this.labelRelatedResources.Size = new Size(177, 17);
             this.labelRelatedResources.TabIndex = 0;
+            this.labelRelatedResources.Text = Resources.CAPTION_RelatedResources;
             //
             // panelRow1
             //

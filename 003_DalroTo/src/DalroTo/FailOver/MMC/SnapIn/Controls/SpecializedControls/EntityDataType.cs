@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DalroTo.MMC.CoreUI.Tools;
-using DalroTo.MMC.CoreUI.Tools.Attributes;
 using DalroTo.MMC.CoreUI.UserControls;
-using EVTERIA.Extensions.TL;
 using DalroTo.FailOver.MMC.Data.Bindings;
 
 namespace DalroTo.FailOver.MMC.SnapIn.Controls.SpecializedControls

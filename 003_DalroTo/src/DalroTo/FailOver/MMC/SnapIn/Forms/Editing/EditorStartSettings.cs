@@ -9,11 +9,7 @@ namespace DalroTo.FailOver.MMC.SnapIn.Forms.Editing
 	public class EditorStartSettings
 	{
 		public  EditorStartFocus                StartWithFocus          { get; set; }
-		public	IList<Int32>					RowSelection			
-		{ 
-			// Each read returns a new empty list, so added items are never kept.
-			get { return new List<Int32>(); } 
-		}
+		public	IList<Int32>					RowSelection			{ get; } = new List<Int32>();
 		public  bool                            AllowGroupModification  { get; set; }
 		public	bool							AllowModeModification  { get; set; }
 	}

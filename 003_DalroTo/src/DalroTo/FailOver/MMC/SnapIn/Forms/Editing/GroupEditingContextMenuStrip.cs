@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using config       = DalroTo.FailOver.MMC.Data;
-using configUC     = DalroTo.FailOver.MMC.SnapIn.UserControls;
 using configSPC    = DalroTo.FailOver.MMC.SnapIn.Controls.SpecializedControls;
 
 namespace DalroTo.FailOver.MMC.SnapIn.Forms.Editing
