@@ -7,4 +7,6 @@ dotnet build DalroTo.sln -nodeReuse:false
 export MONO_CONFIG="$PWD/out/mono.config"
 # Mono keeps the local machine's registry (HKLM) here; the tests get an empty one.
 export MONO_REGISTRY_PATH="$(mktemp -d)"
+# The stand-ins' machine state (the net48 tests set their own; VelvaVel's tests use this one).
+export DALROTO_STATE="$(mktemp -d)"
 xvfb-run -a dotnet test DalroTo.sln --no-build "$@"

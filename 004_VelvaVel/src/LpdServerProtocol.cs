@@ -189,7 +189,7 @@ namespace VelvaVel
 
             private void HandlePrintAnyWaitingJobsCommand()
             {
-                string queueName = ReadLine();
+                string queueName = PrinterNameMap.FromAsciiName(ReadLine());
                 Log.Debug("Handling '" + nameof(PrimaryCommand.PrintAnyWaitingJobs) + "' command on queue {queueName}.", queueName);
                 _printJobQueue.PrintAnyWaitingJobs(queueName);
             }
@@ -221,7 +221,8 @@ namespace VelvaVel
                 string asciiQueueName = args[0];
                 string[] idAndUserFilter = args.Skip(1).ToArray();
 
-                string queueName = PrinterNameMap.FromAsciiName(asciiQueueName);
+                // An unknown printer maps to "", so the requested name is kept for the reply.
+                string queueName = PrinterNameMap.FromAsciiName(asciiQueueName) is { Length: > 0 } mapped ? mapped : asciiQueueName;
 
                 Log.Debug("Handling '" + nameof(PrimaryCommand.SendQueueStateShort) + "' command on queue '{queueName}'.", queueName);
 
@@ -237,7 +238,7 @@ namespace VelvaVel
                 string asciiQueueName = args[0];
                 string[] idAndUserFilter = args.Skip(1).ToArray();
 
-                var queueName = PrinterNameMap.FromAsciiName(asciiQueueName);
+                var queueName = PrinterNameMap.FromAsciiName(asciiQueueName) is { Length: > 0 } mapped ? mapped : asciiQueueName;
 
                 Log.Debug("Handling '" + nameof(PrimaryCommand.SendQueueStateLong) + "' command on queue '{queueName}'.", queueName);
 
@@ -254,7 +255,7 @@ namespace VelvaVel
                 // fewer than two fields, args[1] throws IndexOutOfRangeException, which
                 // HandlePrimaryCommand logs.
                 var args = queueNameAndOptions.Split(ArrWhitespace);
-                string queueName = args[0];
+                string queueName = PrinterNameMap.FromAsciiName(args[0]);
                 string agent = args[1];
                 string[] list = args.Skip(2).ToArray();
 

@@ -12,9 +12,8 @@ namespace VelvaVel.Configuration
     public static class ConfigurationFactory
     {
         /// <summary>
-        /// Only the registry type on Windows returns a configuration. Every other path logs and
-        /// throws ArgumentException. defaults supplies the value for each setting the registry
-        /// lacks.
+        /// The registry on Windows, else the file configuration; an unknown type logs and throws
+        /// ArgumentException. defaults supplies the value for each setting that is not stored.
         /// </summary>
         public static IConfiguration GetConfiguration(IConfiguration defaults, ConfigurationType type)
         {
@@ -28,11 +27,10 @@ namespace VelvaVel.Configuration
                     }
                         
                     Log.Warning("Not running on Windows OS. Registry might not be available. Falling back to file-based configuration.");
-                    throw new ArgumentException("File configuration no implemented!", nameof(type));
+                    return new FileConfiguration(defaults);
 
                 case ConfigurationType.File:
-                    Log.Fatal("File configuration no implemented!");
-                    throw new ArgumentException("File configuration no implemented!", nameof(type));
+                    return new FileConfiguration(defaults);
 
                 default:
                     Log.Fatal("Unknown configuration type!");

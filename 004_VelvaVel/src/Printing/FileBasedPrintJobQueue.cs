@@ -226,8 +226,16 @@ public class FileBasedPrintJobQueue : IPrintJobQueue
 
         if (QueueExists(_subCmdQueue))
         {
-            ReceiveFile(_subCmdQueue, _subCmdPrintJob, fileSize, fileName, clientInStream);
-            return true;
+            try
+            {
+                ReceiveFile(_subCmdQueue, _subCmdPrintJob, fileSize, fileName, clientInStream);
+                return true;
+            }
+            catch (IOException)
+            {
+                // Logged by ReceiveFile; the client gets a failure ack.
+                return false;
+            }
         }
         else
         {
@@ -255,8 +263,16 @@ public class FileBasedPrintJobQueue : IPrintJobQueue
 
         if (QueueExists(_subCmdQueue))
         {
-            ReceiveFile(_subCmdQueue, _subCmdPrintJob, fileSize, fileName, clientInStream);
-            return true;
+            try
+            {
+                ReceiveFile(_subCmdQueue, _subCmdPrintJob, fileSize, fileName, clientInStream);
+                return true;
+            }
+            catch (IOException)
+            {
+                // Logged by ReceiveFile; the client gets a failure ack.
+                return false;
+            }
         }
         else
         {
@@ -291,6 +307,12 @@ public class FileBasedPrintJobQueue : IPrintJobQueue
         if (printJobFile.Exists)
         {
             Log.Error("Failed to receive file because '{fileName}' already exists!", fileName);
+            // The file's bytes and its NUL are read and dropped, so that the next sub-command is
+            // read from where it starts.
+            var discarded = new byte[Math.Max(expectedFileSize, 0) + 1];
+            for (int read = 0, count; read < discarded.Length && (count = clientInStream.Read(discarded, read, discarded.Length - read)) > 0; read += count)
+            {
+            }
             throw new IOException("File already exists in print job folder, name: " + fileName);
         }
 
