@@ -405,7 +405,8 @@ namespace VelvaVel
                     ms.WriteByte(b);
                 }
 
-                var str = Encoding.UTF8.GetString(ms.ToArray());
+                // LPD lines are single-byte text; names beyond ASCII arrive as ISO-8859-1.
+                var str = Encoding.Latin1.GetString(ms.ToArray());
                 return str;
             }
         }

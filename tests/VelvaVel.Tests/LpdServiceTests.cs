@@ -25,7 +25,7 @@ namespace VelvaVel.Tests
 		public LpdService()
 		{
 			Directory.CreateDirectory(State);
-			File.WriteAllText(Path.Combine(State, "printers"), "Accounting\n");
+			File.WriteAllText(Path.Combine(State, "printers"), "Accounting\nDrücker\n");
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -44,20 +44,20 @@ namespace VelvaVel.Tests
 			using var client = new TcpClient("127.0.0.1", Port);
 			var stream = client.GetStream();
 			var reply = new StringBuilder();
-			stream.Write(Encoding.ASCII.GetBytes(command + "\n"));
+			stream.Write(Encoding.Latin1.GetBytes(command + "\n"));
 			if (command[0] != '\u0002')
 			{
 				var buffer = new byte[4096];
 				for (int read; (read = stream.Read(buffer)) > 0;)
-					reply.Append(Encoding.ASCII.GetString(buffer, 0, read));
+					reply.Append(Encoding.Latin1.GetString(buffer, 0, read));
 				return reply.ToString();
 			}
 			reply.Append(stream.ReadByte());
 			foreach (var (name, content) in files)
 			{
-				stream.Write(Encoding.ASCII.GetBytes($"{(name.StartsWith("cf") ? '\u0002' : '\u0003')}{content.Length} {name}\n"));
+				stream.Write(Encoding.Latin1.GetBytes($"{(name.StartsWith("cf") ? '\u0002' : '\u0003')}{content.Length} {name}\n"));
 				reply.Append(stream.ReadByte());
-				stream.Write(Encoding.ASCII.GetBytes(content + "\0"));
+				stream.Write(Encoding.Latin1.GetBytes(content + "\0"));
 				reply.Append(stream.ReadByte());
 			}
 			return reply.ToString();
@@ -103,6 +103,9 @@ namespace VelvaVel.Tests
 		public void AnUnknownQueueIsRefused()
 		{
 			Assert.Equal("3", service.Send("\u0002Nowhere"));
+			// Names beyond ASCII are compared as they are, not all as the same replacement character.
+			Assert.Equal("3", service.Send("\u0002Dröcker"));
+			Assert.Equal("0", service.Send("\u0002Drücker"));
 		}
 
 		[Fact]

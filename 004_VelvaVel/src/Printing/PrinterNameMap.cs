@@ -103,6 +103,6 @@ internal class PrinterNameMap
         byte[] utf8Bytes = Encoding.UTF8.GetBytes(text);
         Encoding destEncoding = Encoding.GetEncoding("ISO-8859-1");
         byte[] targetBytes = Encoding.Convert(Encoding.UTF8, destEncoding, utf8Bytes);
-        return Encoding.UTF8.GetString(targetBytes);
+        return destEncoding.GetString(targetBytes);
     }
 }
