@@ -4,9 +4,29 @@ using System.Threading;
 namespace DalroTo.MMC.CoreUI.Tools
 {
 	/// <summary>
+	/// Runs the work of a future on its own thread. The thread is started here, not in a generic
+	/// class, since Mono fails to create delegates to generic methods in an application domain made
+	/// after another was unloaded (as TaskWaiter).
+	/// </summary>
+	public abstract class Future
+	{
+		protected abstract void Work();
+
+		protected void Start()
+		{
+			new Thread(Run) { IsBackground = true, Name = "Future" }.Start();
+		}
+
+		private void Run()
+		{
+			Work();
+		}
+	}
+
+	/// <summary>
 	/// A value that is computed elsewhere: Value waits until it is ready.
 	/// </summary>
-	public abstract class Future<T> : IFuture, FutureThread.IWork
+	public abstract class Future<T> : Future, IFuture
 	{
 		private readonly ManualResetEvent ready_ = new ManualResetEvent(false);
 		private T value_;
@@ -24,8 +44,6 @@ namespace DalroTo.MMC.CoreUI.Tools
 				return value_;
 			}
 		}
-
-		public abstract void Work();
 
 		protected void SetValue(T value)
 		{
@@ -47,10 +65,10 @@ namespace DalroTo.MMC.CoreUI.Tools
 		{
 			func_ = func;
 			param_ = param;
-			FutureThread.Start(this);
+			Start();
 		}
 
-		public override void Work()
+		protected override void Work()
 		{
 			TOut result = default(TOut);
 			try
@@ -62,28 +80,6 @@ namespace DalroTo.MMC.CoreUI.Tools
 				Log.Err(ex, "The worker of a future failed.", "Future");
 			}
 			SetValue(result);
-		}
-	}
-
-	/// <summary>
-	/// Starts the work of a future on its own thread. Non-generic, since Mono fails to create
-	/// delegates to generic methods in an application domain made after another was unloaded.
-	/// </summary>
-	public static class FutureThread
-	{
-		public interface IWork
-		{
-			void Work();
-		}
-
-		public static void Start(object future)
-		{
-			new Thread(Run) { IsBackground = true, Name = "Future" }.Start(future);
-		}
-
-		private static void Run(object future)
-		{
-			((IWork)future).Work();
 		}
 	}
 }
