@@ -1,6 +1,8 @@
 // Stand-in for WMI: the methods of the classes the snap-ins call. StdRegProv works on the machine's
 // registry (this machine's is Microsoft.Win32.Registry, another's lies in its state file);
-// ActiveSessions.CreateSession adds a valid session.
+// ActiveSessions.CreateSession adds a valid session; Win32_Printer.RenamePrinter renames a printer;
+// TPVLayer.Enable puts V-Layer in front of a printer (its driver and port move to a new native
+// printer), Disable undoes it; TPLicense.CheckLicense never grants a licence.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -11,7 +13,7 @@ namespace System.Management
 {
 	internal static class Providers
 	{
-		internal static void Invoke(string machine, XElement cls, string method, ManagementBaseObject input, ManagementBaseObject output)
+		internal static void Invoke(string machine, XElement cls, string method, ManagementBaseObject input, ManagementBaseObject output, string instanceId)
 		{
 			if (method.StartsWith("StdRegProv.", StringComparison.OrdinalIgnoreCase))
 			{
@@ -30,8 +32,94 @@ namespace System.Management
 					});
 					output.Values["ReturnValue"] = 0u;
 					return;
+				case "TPLicense.CheckLicense":
+					output.Values["Granted"] = false;
+					output.Values["ReturnValue"] = 0u;
+					return;
+				case "Win32_Printer.RenamePrinter":
+				case "TPVLayer.Enable":
+				case "TPVLayer.Disable":
+					output.Values["ReturnValue"] = Printers(cls.Document.Root, method, input, output, instanceId);
+					return;
 			}
 			throw new ManagementException(ManagementStatus.InvalidMethod, "Invalid method ");
+		}
+
+		static XElement Class(XElement machine, string ns, string name)
+		{
+			return machine.Elements("namespace").Single(n => (string)n.Attribute("name") == ns).Elements("class").Single(c => (string)c.Attribute("name") == name);
+		}
+
+		static XElement Named(XElement cls, string name)
+		{
+			return cls.Elements("instance").FirstOrDefault(i => string.Equals((string)i.Attribute("Name"), name, StringComparison.OrdinalIgnoreCase));
+		}
+
+		const uint InvalidPrinterName = 1801, PrinterAlreadyExists = 1802, AccessDenied = 5;
+
+		/// <summary>The printer methods; V-Layer errors also give VLayerError (2 name exists, 4 printer is a virtual copy target, 5 other).</summary>
+		static uint Printers(XElement machine, string method, ManagementBaseObject input, ManagementBaseObject output, string instanceId)
+		{
+			var printers = Class(machine, @"root\CIMV2", "Win32_Printer");
+			var vlayers = Class(machine, @"root\dalroto", "TPVLayer");
+			if (method == "Win32_Printer.RenamePrinter")
+			{
+				var renamed = printers.Elements("instance").Single(i => (string)i.Attribute("__id") == instanceId);
+				var name = (string)input.Values["NewPrinterName"];
+				if (string.IsNullOrEmpty(name) || Named(printers, name) != null)
+					return string.IsNullOrEmpty(name) ? InvalidPrinterName : PrinterAlreadyExists;
+				var old = (string)renamed.Attribute("Name");
+				foreach (var vlayer in vlayers.Elements("instance"))
+				{
+					if (string.Equals((string)vlayer.Attribute("Name"), old, StringComparison.OrdinalIgnoreCase))
+						vlayer.SetAttributeValue("Name", name);
+					if (string.Equals((string)vlayer.Attribute("DestinationPrinter"), old, StringComparison.OrdinalIgnoreCase))
+						vlayer.SetAttributeValue("DestinationPrinter", name);
+				}
+				renamed.SetAttributeValue("Name", name);
+				return Success;
+			}
+			var printerName = (string)input.Values["PrinterName"];
+			var printer = Named(printers, printerName);
+			var state = Named(vlayers, printerName);
+			output.Values["VLayerError"] = 5u;
+			if (printer == null || (state != null) == (method == "TPVLayer.Enable"))
+				return InvalidPrinterName;
+			if (method == "TPVLayer.Enable")
+			{
+				var nativeName = printerName + " (native)";
+				if (Named(printers, nativeName) != null)
+				{
+					output.Values["VLayerError"] = 2u;
+					return PrinterAlreadyExists;
+				}
+				var created = new XElement(printer);
+				created.SetAttributeValue("__id", Guid.NewGuid().ToString("N"));
+				created.SetAttributeValue("Name", nativeName);
+				created.SetAttributeValue("Shared", "false");
+				created.SetAttributeValue("ShareName", null);
+				printers.Add(created);
+				printer.SetAttributeValue("DriverName", "TP Output Gateway");
+				printer.SetAttributeValue("PortName", "VLAYER:" + nativeName);
+				Repository.AddInstance(vlayers, new Dictionary<string, object> { { "Name", printerName }, { "DestinationPrinter", nativeName } });
+				output.Values["NativePrinterName"] = nativeName;
+				return Success;
+			}
+			var native = Named(printers, (string)state.Attribute("DestinationPrinter"));
+			var names = new[] { printerName, (string)native?.Attribute("Name") };
+			if (vlayers.Elements("instance").SelectMany(v => v.Elements("VirtualCopyTargets")).Any(t => names.Contains(t.Value.Substring(t.Value.LastIndexOf('\\') + 1), StringComparer.OrdinalIgnoreCase)))
+			{
+				output.Values["VLayerError"] = 4u;
+				return AccessDenied;
+			}
+			if (native != null)
+			{
+				foreach (var setting in (bool)input.Values["TransferSettings"] ? new[] { "DriverName", "PortName", "Comment", "Location" } : new[] { "DriverName", "PortName" })
+					printer.SetAttributeValue(setting, (string)native.Attribute(setting));
+				native.Remove();
+			}
+			state.Remove();
+			return Success;
 		}
 
 		const uint Success = 0, NotFound = 2;

@@ -238,7 +238,7 @@ namespace System.Management
 			Namespace(path.Server, path.Namespace, (machine, n) =>
 			{
 				var cls = Class(n, path.ClassName, ManagementStatus.NotFound);
-				Providers.Invoke(machine, cls, (string)cls.Attribute("name") + "." + method, input, output);
+				Providers.Invoke(machine, cls, (string)cls.Attribute("name") + "." + method, input, output, obj.Id);
 				return true;
 			}, true);
 			return output;

@@ -16,6 +16,7 @@ using DalroTo.VelmeBex.WMI;
 
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced;
+using Action = Microsoft.ManagementConsole.Action;
 
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;

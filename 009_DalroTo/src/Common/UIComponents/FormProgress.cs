@@ -79,6 +79,11 @@ namespace DalroTo.Common.UIComponents
             set { this.progressBar.Style = value; }
         }
 
+        public Color TopPanelFontColor
+        {
+            set { this.laTitle.ForeColor = value; }
+        }
+
         public String MessageText
         {
             set { this.laMessage.Text = value; }
@@ -98,6 +103,32 @@ namespace DalroTo.Common.UIComponents
                 {
                     this.raise_ProcessFinishedEvent(this, new EventArgs());
                 }
+            }
+        }
+
+        /// <summary>
+        /// Closes the dialog with the result from any thread, also when called before the dialog
+        /// is shown (it then closes as soon as its window exists).
+        /// </summary>
+        public void DelayedClose(DialogResult result)
+        {
+            lock (this)
+            {
+                delayedResult = result;
+                if (IsHandleCreated)
+                    BeginInvoke((MethodInvoker)delegate { this.DialogResult = result; });
+            }
+        }
+
+        private DialogResult delayedResult = DialogResult.None;
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            lock (this)
+            {
+                if (delayedResult != DialogResult.None)
+                    BeginInvoke((MethodInvoker)delegate { this.DialogResult = delayedResult; });
             }
         }
 

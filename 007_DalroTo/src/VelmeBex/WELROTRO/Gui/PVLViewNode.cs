@@ -9,9 +9,6 @@ using Microsoft.Win32;
 using Microsoft.ManagementConsole;
 using Microsoft.ManagementConsole.Advanced; 
 
-using TPMsgFramework;
-using DalroTo.PVL;
-using DalroTo.PVL.PVDBusStructs;
 using DalroTo.Common.Localization;
 using DalroTo.Common.Logging;
 

@@ -8,6 +8,7 @@ using System.Threading;
 using System.ComponentModel;
 using System.Collections;
 using DalroTo.Common;
+using DalroTo.Common.UIComponents;
 using DalroTo.Cortado.Controls;
 using DalroTo.Common.Localization;
 using DalroTo.VelmeBex.Printing;
@@ -532,6 +533,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                 return;
             DescriptionBarText = "";
             isRefreshDisabled = true;
+            var retry = false;
             logger.Trace("View: Loading printer list.");
             try
             {
@@ -555,14 +557,14 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                     ResultNodes.Clear();
                     return;
                 }
-                // The error text is built, but the code carries on and fills the list from
-                // whatever was loaded.
+                // After a failed load the list shows what was loaded, and the user may load again.
                 if (lastError != null)
                 {
                     logger.Error("View: Refreshing printer list failed.");
                     var errorText = string.Format(LocalizedResources.GetString("MSG_ERROR_REFRESHLIST"), lastError.LastError.OsErrorCode, lastError.LastError.OsErrorText);
                     lastError = null;
                     ResultNodes.Clear();
+                    retry = MsgBox.Show(IntPtr.Zero, errorText, LocalizedResources.GetString("MSG_CAPTION"), MMCForms.MessageBoxButtons.YesNo, MMCForms.MessageBoxIcon.Error) == MMCForms.DialogResult.Yes;
                 }
                 logger.Trace("View: Refreshing printer list was successful.");
                 FillPrinterList(printerList);
@@ -575,6 +577,8 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
             {
                 isRefreshDisabled = false;
             }
+            if (retry)
+                RefreshPrinterList();
         }
 
         /// <summary>
@@ -657,7 +661,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                 // message replaces the generic text.
                 if (lastError.LastError.OsErrorCode == ERROR_UNKNOWN_PRINTER_DRIVER)
                     if (new PrintDriverInfo(printers?.Count > 0 ? printers[0].Server : null).TPOGAvailForCurrentArch() == false)
-                        errorMsg = LocalizedResources.GetString("MSG_ERROR_TPOG_ARCHITECTURE");
+                        errorMsg = string.Format(LocalizedResources.GetString("MSG_ERROR_TPOG_ARCHITECTURE"), strServer ?? Environment.MachineName);
                 
                 string[] printerNames = GetSelectedPrintersNames();
                 if (printerNames != null)
@@ -668,7 +672,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                         // any message set above.
                         if (incompatibleDriverPrinters.Contains(printerName))
                         {
-                            errorMsg = LocalizedResources.GetString("MSG_ERROR_DRIVER_ARCHITECTURE");
+                            errorMsg = string.Format(LocalizedResources.GetString("MSG_ERROR_DRIVER_ARCHITECTURE"), strServer ?? Environment.MachineName);
                             break;
                         }
                     }
@@ -678,6 +682,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                     msg = LocalizedResources.GetString("MSG_ERROR_ENABLEPVL");
                 else
                     msg = LocalizedResources.GetString("MSG_ERROR_DISABLEPVL");
+                msg = string.Format(msg, string.Join(", ", printers.ConvertAll(p => p.Name)), strServer ?? Environment.MachineName);
                 msg += errorMsg;
 
                 MsgBox.Show(IntPtr.Zero,

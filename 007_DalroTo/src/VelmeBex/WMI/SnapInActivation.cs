@@ -1,0 +1,31 @@
+using System;
+using System.Management;
+using System.Runtime.InteropServices;
+
+namespace DalroTo.VelmeBex.WMI
+{
+	/// <summary>The licence of V-Layer on a server, asked of its TPLicense class (root\dalroto).</summary>
+	public class SnapInActivation
+	{
+		readonly string server;
+
+		public SnapInActivation(string server) { this.server = server; }
+
+		/// <summary>True only when the server answers that the licence is granted.</summary>
+		public bool IsActivatable()
+		{
+			try
+			{
+				var license = new ManagementClass(new ManagementScope(@"\\" + (string.IsNullOrEmpty(server) ? "." : server) + @"\root\dalroto"), new ManagementPath("TPLicense"), null);
+				var input = license.GetMethodParameters("CheckLicense");
+				input["Feature"] = "V-Layer";
+				var output = license.InvokeMethod("CheckLicense", input, null);
+				return Convert.ToUInt32(output["ReturnValue"]) == 0 && output["Granted"] as bool? == true;
+			}
+			catch (Exception e) when (e is ManagementException || e is COMException)
+			{
+				return false;
+			}
+		}
+	}
+}
