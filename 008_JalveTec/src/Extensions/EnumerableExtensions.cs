@@ -61,5 +61,7 @@ namespace JalveTec.Extensions
                 action(item);
             }
         }
+    
+        public static bool IsNullOrEmpty<T>(this ICollection<T> source) => source == null || source.Count == 0;
     }
 }

@@ -11,6 +11,7 @@ namespace JalveTec.Model
         DpmNew = 3, // automatic detection
         MapNew = 4, //    ditto
         DpmOld = 5, // no longer in DPM
-        MapOld = 6  //    ditto
+        MapOld = 6, //    ditto
+        OnlySel = 7 // only in the selection
     }
 }

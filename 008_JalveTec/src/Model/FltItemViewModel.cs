@@ -54,7 +54,7 @@ namespace JalveTec.Model
             }
         }
 
-        public FilterType FilterIcon => Filter.FromString();
+        public FilterType FilterIcon => Filter.FromString() == FilterType.None ? FilterType.IconRecent : Filter.FromString();
 
         public override string ToString()
         {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Castle.Core.Internal;
+using JalveTec.Extensions;
 using JalveTec.Model.Interfaces;
 
 namespace JalveTec.Model
@@ -18,6 +18,7 @@ namespace JalveTec.Model
                 Comment = Comment,
                 SessionPrinterName = SessionPrinterName,
                 IsDefault = IsDefault,
+                IsFailed = IsFailed,
                 IsSelected = IsSelected,
                 IsNew = IsNew,
                 Group = Group,

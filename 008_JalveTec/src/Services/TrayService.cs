@@ -10,7 +10,7 @@ namespace JalveTec.Services
     /// Tray icon whose state changes are announced through TrayChanged. Clicking the icon returns
     /// the state to AppVisible.
     /// </summary>
-    public class TrayService : ITrayService
+    public class TrayService : ITrayService, System.ComponentModel.ISupportInitialize
     {
         private readonly ILocalizationService locSvc;
         private TrayServiceState state;
@@ -60,7 +60,7 @@ namespace JalveTec.Services
             {
                 // Every assignment raises TrayChanged, even when the value is unchanged.
                 state = value;
-                trayHandler.Visible = false;
+                trayHandler.Visible = value.HasFlag(TrayServiceState.AppInTray);
                 OnTrayChanged();
             }
         }

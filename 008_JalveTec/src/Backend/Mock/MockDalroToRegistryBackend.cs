@@ -17,7 +17,7 @@ namespace JalveTec.Backend.Mock
             var path = $"{category}\\{name}";
             switch (path)
             {
-                case @"TPAutoConnect\PrinterSelfService":
+                case @"GardeRel\PrinterSelfService":
                     return (T)(object)1;
                 case @"JalveTec\IsGroupingEnabled":
                     return (T)(object)1;

@@ -13,6 +13,8 @@ namespace JalveTec.Manager.Tasks
     public abstract class TaskCreatorBase
     {
         public abstract Task<ICollection<PrinterModel>> CreateTask(ICollection<PrinterModel> printers);
+
+        public Task<ICollection<PrinterModel>> CreateTask() => CreateTask(null);
         protected readonly IPrinterBackend backend;
         protected readonly IPrinterAdapter adapter;
 

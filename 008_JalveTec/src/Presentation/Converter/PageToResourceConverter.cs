@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using JalveTec.Presentation.ViewModel;
-using JalveTec.Res;
+using en = JalveTec.Presentation.Localization.Translations;
 
 namespace JalveTec.Presentation.Converter
 {

@@ -24,7 +24,7 @@ namespace JalveTec.Presentation.ViewModel {
     /// Coordinates the printer selection page: forwards backend data and busy state to the group
     /// list, and applies, remaps, reloads or cancels selections through the printer manager.
     /// </summary>
-    public class ActViewModel : ViewModelBase, IActViewModel {
+    public class ActViewModel : ViewModelBase, IActViewModel, System.ComponentModel.ISupportInitialize {
 
         [NotNull] private readonly IPrinterGroupListViewModel prnGroupList;
         private readonly IChangeManager<IPrinterChange> change = new ChangeManager<IPrinterChange>();

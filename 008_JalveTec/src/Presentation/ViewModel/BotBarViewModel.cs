@@ -1,9 +1,7 @@
 using JetBrains.Annotations;
 using JalveTec.Model;
-using JalveTec.Model.Extensions;
 using JalveTec.Presentation.Commands;
 using JalveTec.Presentation.Localization;
-using JalveTec.Presentation.Properties;
 using JalveTec.Presentation.ViewModel.Interfaces;
 
 namespace JalveTec.Presentation.ViewModel {

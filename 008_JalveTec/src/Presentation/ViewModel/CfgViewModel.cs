@@ -11,7 +11,7 @@ namespace JalveTec.Presentation.ViewModel {
 	/// Settings read from the registry backend, with language handling passed through to the
 	/// localization service.
 	/// </summary>
-	public class CfgViewModel : ViewModelBase, ICfgViewModel {
+	public class CfgViewModel : ViewModelBase, ICfgViewModel, System.ComponentModel.ISupportInitialize {
 
         private readonly IDalroToRegistryBackend backend;
         private readonly ILocalizationService service;

@@ -91,9 +91,10 @@ namespace JalveTec.Presentation.ViewModel
 
         public RangedObservableCollection<IPrinterGroupItemViewModel> Groups { get; } = new RangedObservableCollection<IPrinterGroupItemViewModel>();
 
-        public void Handle(PrinterRemovedEvent message)
+        public System.Threading.Tasks.Task HandleAsync(PrinterRemovedEvent message, System.Threading.CancellationToken cancellationToken)
         {
             this.UpdateVisibilePrinters();
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void WhenFilterPropertyChanges(object sender, PropertyChangedEventArgs e)

@@ -30,7 +30,7 @@ namespace JalveTec.Presentation.ViewModel {
 		}
 		protected override void SetItem(int index, T item) {
 			// A replace is reported as one removed and one added item.
-			var change = new RangeChange<T>(Enumerable.Repeat(this.Items[index], 1), Enumerable.Repeat(item, 1));
+			var change = new RangeChange<T>(Enumerable.Repeat(item, 1), Enumerable.Repeat(this.Items[index], 1));
 			base.SetItem(index, item);
 			OnRangeChange(change);
 		}

@@ -32,7 +32,7 @@ namespace JalveTec.Infrastructure.ExceptionManagement.Handlers
 
             // Example: Max 10 and CurOld 7 give 3 selectable. CurOld 12 gives 0, because the
             // difference is clamped rather than going negative.
-            var text = localizationService.GetLocalizedString("PRINTER_SELECTION_LIMIT_EXCEEDED_BODY", limitExceededException.CurOld, selectable);
+            var text = localizationService.GetLocalizedString("PRINTER_SELECTION_LIMIT_EXCEEDED_BODY", limitExceededException.Max, selectable);
             var title = localizationService.GetLocalizedString("PRINTER_SELECTION_LIMIT_EXCEEDED_HEAD", limitExceededException.Max);
             attentionDlgService.ShowAttentionDialog(text, title);
             return exception;

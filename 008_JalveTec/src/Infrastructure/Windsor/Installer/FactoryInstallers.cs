@@ -1,3 +1,4 @@
+using Castle.MicroKernel;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
@@ -25,12 +26,12 @@ namespace JalveTec.Infrastructure.Windsor.Installer
         {
             // The property name "model" must match the PrinterItemViewModel constructor parameter.
             yield return Component.For<Func<PrinterModel, IPrinterItemViewModel>>().UsingFactoryMethod(
-                k => new Func<PrinterModel, IPrinterItemViewModel>(initial => k.Resolve<IPrinterItemViewModel>(new { model = initial }))).LifestyleSingleton();
+                k => new Func<PrinterModel, IPrinterItemViewModel>(initial => k.Resolve<IPrinterItemViewModel>(Arguments.FromProperties(new { model = initial })))).LifestyleSingleton();
 
             // The property name "displayName" must match the group view model constructor
             // parameter.
             yield return Component.For<Func<string, IPrinterGroupItemViewModel>>().UsingFactoryMethod(
-                k => new Func<string, IPrinterGroupItemViewModel>(name => k.Resolve<IPrinterGroupItemViewModel>(new { displayName = name }))).LifestyleSingleton();
+                k => new Func<string, IPrinterGroupItemViewModel>(name => k.Resolve<IPrinterGroupItemViewModel>(Arguments.FromProperties(new { name })))).LifestyleSingleton();
 
             yield return Component.For<Func<IAttentionViewModel>>().UsingFactoryMethod(
                 k => new Func<IAttentionViewModel>(() => k.Resolve<IAttentionViewModel>())).LifestyleSingleton();

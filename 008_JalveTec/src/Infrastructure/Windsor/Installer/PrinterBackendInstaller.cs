@@ -24,6 +24,22 @@ namespace JalveTec.Infrastructure.Windsor.Installer
         /// </summary>
         protected override IEnumerable<IRegistration> Provide(IWindsorContainer container, IConfigurationStore store)
         {
+            yield return Component.For<IStringFilter>().ImplementedBy<XmlSspsEntityFilter>().LifestyleSingleton();
+            yield return Component.For<IPrinterAdapter>().ImplementedBy<JalveTec.Infrastructure.Commands.PrinterAdapter>().LifestyleSingleton();
+            yield return Component.For<ILocalizationPersistance>().ImplementedBy<SettingsLocalizationPersistance>().LifestyleSingleton();
+            yield return Component.For<IErrorXmlDetailProvider>().ImplementedBy<ErrorXmlDetailProvider>().LifestyleTransient();
+            yield return Component.For<IPrinterSettingBackend>().ImplementedBy<PrinterSettingBackend>().LifestyleSingleton();
+            if (App.BackendType == BackendType.Mock)
+            {
+                yield return Component.For<IAsyncProcessCreator>().ImplementedBy<MockAsyncProcessCreator>().LifestyleTransient();
+                yield return Component.For<ICheckPrinterAccessBackend>().ImplementedBy<MockCheckPrinterAccessBackend>().LifestyleSingleton();
+                yield return Component.For<IDefaultPrinterBackend>().ImplementedBy<WinSpoolBackend>().LifestyleSingleton();
+            }
+            else
+            {
+                yield return Component.For<IAsyncProcessCreator>().ImplementedBy<AsyncProcessCreator>().LifestyleTransient();
+                yield return Component.For<IDefaultPrinterBackend, ICheckPrinterAccessBackend>().ImplementedBy<WinSpoolBackend>().LifestyleSingleton();
+            }
             switch (App.BackendType)
             {
                 case BackendType.Mock:

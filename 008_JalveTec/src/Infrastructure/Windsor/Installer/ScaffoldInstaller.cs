@@ -1,4 +1,3 @@
-using JalveTec.Infrastructure.Behaviors;
 using JalveTec.Infrastructure.Interfaces;
 using JalveTec.Presentation.Views;
 using Castle.MicroKernel.Registration;

@@ -29,7 +29,7 @@ namespace JalveTec.Infrastructure.Windsor.Installer
             container.Register(
                 Classes.FromThisAssembly()
                     .BasedOn<IViewModelBase>()
-                    .If(p => !p.Name.StartsWith("Mock"))
+                    .If(p => !p.Name.StartsWith("Mock") && p != typeof(JalveTec.Services.LocalizationService) && p != typeof(JalveTec.Manager.ChangeManager<>) && p != typeof(JalveTec.Model.FltItemViewModel))
                     .ConfigureFor<IAttentionViewModel>(c => c.LifestyleTransient())
                     .ConfigureFor<IPrinterGroupItemViewModel>(c => c.LifestyleTransient())
                     .ConfigureFor<IPrinterListViewModel>(c => c.LifestyleTransient())

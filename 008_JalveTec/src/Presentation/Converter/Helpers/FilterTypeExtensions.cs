@@ -36,9 +36,9 @@ namespace JalveTec.Presentation.Converter.Helpers
 
         /// <summary>
         /// Matching is exact and case-sensitive on the whole string. "is:Color", padded text and
-        /// null all fall back to the magnifier.
+        /// null are no keyword (None).
         /// </summary>
-        public static FilterType FromString(string filter)
+        public static FilterType FromString(this string filter)
         {
             if (string.Equals(filter, "is:duplex"))
             {
@@ -52,7 +52,7 @@ namespace JalveTec.Presentation.Converter.Helpers
             {
                 return FilterType.IconColor;
             }
-            return FilterType.IconMagnifier;
+            return FilterType.None;
         }
     }
 }
