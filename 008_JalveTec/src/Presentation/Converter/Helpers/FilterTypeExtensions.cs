@@ -35,11 +35,15 @@ namespace JalveTec.Presentation.Converter.Helpers
         }
 
         /// <summary>
-        /// Matching is exact and case-sensitive on the whole string. "is:Color", padded text and
-        /// null are no keyword (None).
+        /// Matching is exact and case-sensitive on the whole string. Null and empty text give the
+        /// magnifier; "is:Color", padded text and other text are no keyword (None).
         /// </summary>
         public static FilterType FromString(this string filter)
         {
+            if (string.IsNullOrEmpty(filter))
+            {
+                return FilterType.IconMagnifier;
+            }
             if (string.Equals(filter, "is:duplex"))
             {
                 return FilterType.IconDuplex;
