@@ -30,11 +30,11 @@ namespace DalroTo.Tests
 		/// Behind the licence check: the add-on serves LorlaTia over IPC as its OnInitialize does with a
 		/// granted licence, and LorlaTia mounts it for this computer.
 		/// </summary>
-		static PVLViewNode Mount(ConsoleEngine engine)
+		static PVLViewNode Mount(ConsoleEngine engine, string machine = "")
 		{
 			var extension = engine.Extensions(LorlaTia(engine)).OfType<PVLSnapInExtension>().Single();
 			engine.ThreadOf(extension).Run(() => typeof(PVLSnapInExtension).GetMethod("EnableRemoting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(extension, new object[] { Guid }));
-			Assert.True(engine.Run(LorlaTia(engine), () => EVTERIARegister.Instance.AddChildNode(Guid, string.Empty)));
+			Assert.True(engine.Run(LorlaTia(engine), () => EVTERIARegister.Instance.AddChildNode(Guid, machine)));
 			return engine.Children(LorlaTia(engine)).OfType<PVLViewNode>().Single();
 		}
 
@@ -117,6 +117,28 @@ namespace DalroTo.Tests
 						"Warehouse Labels||inactive|inactive|Generic Text Only|"
 					}, Rows(engine, view));
 					Assert.Equal(3, Row(engine, view, "Accounting").ImageIndex);
+				}
+			});
+		}
+
+		[Fact]
+		public void AFailedLoadIsReportedAndCanBeRetried()
+		{
+			Isolated.Run(() =>
+			{
+				using (var engine = StartConsole())
+				{
+					// PRINTSRV1 answers WMI but has no V-Layer class.
+					var node = Mount(engine, "PRINTSRV1");
+					var select = Task.Run(() => engine.Select(node));
+					foreach (var answer in new[] { DialogResult.Yes, DialogResult.No })
+					{
+						var box = Dialogs.WaitMessageBox();
+						Assert.StartsWith("Refreshing the list of V-Layer queues failed (error ", Dialogs.MessageText(box));
+						Dialogs.Close(box, answer);
+					}
+					var view = (PrinterView)select.Result;
+					Assert.Empty(Rows(engine, view));
 				}
 			});
 		}
