@@ -4,6 +4,7 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DalroTo.Common.Localization;
+using DalroTo.VelmeBex.Printing;
 using Microsoft.ManagementConsole.Advanced;
 using Console = Microsoft.ManagementConsole.Advanced.Console;
 
@@ -22,13 +23,11 @@ namespace DalroTo.Common.Cluster
 		public ClusterDetectionResult ProcessClusterDetection(string server, Console console)
 		{
 			var result = new ClusterDetectionResult { NetworkName = server };
-			var host = @"\\" + (string.IsNullOrEmpty(server) ? "." : server) + @"\";
 			try
 			{
-				new ManagementScope(host + @"root\CIMV2").Connect();
+				Wmi.Class(server, Wmi.Cimv2, "Win32_Printer").Scope.Connect();
 				result.WasHostFound = true;
-				var spooler = new ManagementClass(new ManagementScope(host + @"root\MSCluster"), new ManagementPath("MSCluster_Resource"), null)
-					.GetInstances().Cast<ManagementObject>().FirstOrDefault(r => (string)r["Type"] == "Print Spooler");
+				var spooler = Wmi.Instances(server, @"root\MSCluster", "MSCluster_Resource").FirstOrDefault(r => (string)r["Type"] == "Print Spooler");
 				result.IsSpoolerResource = spooler != null;
 				if (spooler != null)
 					result.NetworkName = (string)spooler["NetworkName"];

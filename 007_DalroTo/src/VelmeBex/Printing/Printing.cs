@@ -235,22 +235,23 @@ namespace DalroTo.VelmeBex.Printing
 	{
 		const string TPOGDriver = "TP Output Gateway";
 		readonly string server;
+		string[][] drivers;
 
 		public PrintDriverInfo(string server) { this.server = server; }
 
-		/// <summary>Win32_PrinterDriver names read "driver,version,environment".</summary>
+		/// <summary>Win32_PrinterDriver names read "driver,version,environment"; the server's list is read once.</summary>
 		public bool IsDriverAvailForCurrentArch(string driver)
 		{
 			var environment = Environment.Is64BitOperatingSystem ? "Windows x64" : "Windows NT x86";
 			try
 			{
-				return Wmi.Instances(server, Wmi.Cimv2, "Win32_PrinterDriver").Select(d => ((string)d["Name"]).Split(','))
-					.Any(n => n.Length == 3 && string.Equals(n[0], driver, StringComparison.OrdinalIgnoreCase) && n[2] == environment);
+				drivers = drivers ?? Wmi.Instances(server, Wmi.Cimv2, "Win32_PrinterDriver").Select(d => ((string)d["Name"]).Split(',')).ToArray();
 			}
 			catch (Exception e) when (e is ManagementException || e is COMException)
 			{
 				return false;
 			}
+			return drivers.Any(n => n.Length == 3 && string.Equals(n[0], driver, StringComparison.OrdinalIgnoreCase) && n[2] == environment);
 		}
 
 		public bool TPOGAvailForCurrentArch() { return IsDriverAvailForCurrentArch(TPOGDriver); }

@@ -67,13 +67,15 @@ namespace DalroTo.VelmeBex.VLayer
 			try
 			{
 				var printer = Wmi.Find(server, Wmi.Cimv2, "Win32_Printer", printerName);
+				if (printer == null)
+					return false;
 				printer["Shared"] = share;
 				if (share && string.IsNullOrEmpty((string)printer["ShareName"]))
 					printer["ShareName"] = printerName.Length > 80 ? printerName.Substring(0, 80) : printerName;
 				printer.Put();
 				return true;
 			}
-			catch (Exception e) when (e is ManagementException || e is COMException || e is NullReferenceException)
+			catch (Exception e) when (e is ManagementException || e is COMException)
 			{
 				return false;
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Management;
 using System.Runtime.InteropServices;
+using DalroTo.VelmeBex.Printing;
 
 namespace DalroTo.VelmeBex.WMI
 {
@@ -16,7 +17,7 @@ namespace DalroTo.VelmeBex.WMI
 		{
 			try
 			{
-				var license = new ManagementClass(new ManagementScope(@"\\" + (string.IsNullOrEmpty(server) ? "." : server) + @"\root\dalroto"), new ManagementPath("TPLicense"), null);
+				var license = Wmi.Class(server, Wmi.DalroTo, "TPLicense");
 				var input = license.GetMethodParameters("CheckLicense");
 				input["Feature"] = "V-Layer";
 				var output = license.InvokeMethod("CheckLicense", input, null);
