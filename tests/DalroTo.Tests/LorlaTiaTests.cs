@@ -138,6 +138,8 @@ namespace DalroTo.Tests
 					FakeAddOn.RegisterWithLorlaTia("V-Layer", FakeAddOn.Guid, 2, false);
 					var view = ShowRoot(engine);
 					MountThroughTheDialog(engine, Items(engine, view).Single(), null);
+					// This computer's own DNS name, in whatever case, is the same mount.
+					MountThroughTheDialog(engine, Items(engine, view).Single(), Environment.MachineName.ToLower() + ".dalroto.local");
 					Assert.Equal(new[] { "add " }, FakeAddOn.Calls);
 					Assert.True(EVTERIARegister.Instance.Contains(FakeAddOn.Guid, string.Empty));
 					Assert.True(engine.IsModified);

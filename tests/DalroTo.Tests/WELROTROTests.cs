@@ -73,16 +73,22 @@ namespace DalroTo.Tests
 		[Fact]
 		public void TheRefusedLicenceKeepsTheAddOnAway()
 		{
-			Isolated.Run(() =>
+			Isolated.Run(AddOnStaysAway);
+			// A machine state that cannot be read refuses as well.
+			File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("DALROTO_STATE"), "machines", "local.xml"), "<machine");
+			Isolated.Run(AddOnStaysAway);
+		}
+
+		static void AddOnStaysAway()
+		{
+			using (var engine = StartConsole())
 			{
-				using (var engine = StartConsole())
-				{
-					Assert.Single(engine.Extensions(LorlaTia(engine)).OfType<PVLSnapInExtension>());
-					Assert.Empty(EVTERIARegister.Instance.RegisteredExtensions);
-					Assert.Empty(engine.Children(LorlaTia(engine)));
-					Assert.Empty(engine.Errors);
-				}
-			});
+				Assert.Single(engine.Extensions(LorlaTia(engine)).OfType<PVLSnapInExtension>());
+				Assert.Empty(EVTERIARegister.Instance.RegisteredExtensions);
+				Assert.Empty(engine.Children(LorlaTia(engine)));
+				Assert.Empty(engine.Children(engine.Computer).OfType<PVLViewNode>());
+				Assert.Empty(engine.Errors);
+			}
 		}
 
 		[Fact]

@@ -418,7 +418,7 @@ namespace DalroTo.VelmeBex
 
                     // The check is repeated after substitution, because the chosen name may again
                     // be the local machine, for example "PC1.CORP.LOCAL".
-                    if (computer == SystemInformation.ComputerName || computer.StartsWith(SystemInformation.ComputerName + "."))
+                    if (string.Equals(computer, SystemInformation.ComputerName, StringComparison.OrdinalIgnoreCase) || computer.StartsWith(SystemInformation.ComputerName + ".", StringComparison.OrdinalIgnoreCase))
                         computer = string.Empty;
 
                     if (!IsOnlineAndAccessible(computer))

@@ -39,7 +39,7 @@ namespace DalroTo.VelmeBex.WELROTRO
 			// The presence of the companion snap-in's Version value decides which name and
 			// description are written, so the companion must be installed first for the full texts
 			// to appear.
-			if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MMC\SnapIns\FX:{39C6C983-6A4A-4714-9185-45B7F5D7EC1A}", "Version", RegistryValueKind.String) == null)
+			if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MMC\SnapIns\FX:{39C6C983-6A4A-4714-9185-45B7F5D7EC1A}", "Version", null) == null)
 			{
 				Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MMC\SnapIns\FX:" + @"{" + guid + @"}",
 													"NameString", DalroTo.Common.Localization.LocalizedResources.GetString("MMCModulBasic"), RegistryValueKind.String);

@@ -254,7 +254,7 @@ namespace DalroTo.VelmeBex.WELROTRO
 
 		public bool ExistTPPrintNodeMMC()
 		{
-			if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MMC\SnapIns\FX:{39C6C983-6A4A-4714-9185-45B7F5D7EC1A}", "Version", RegistryValueKind.String) == null)
+			if (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MMC\SnapIns\FX:{39C6C983-6A4A-4714-9185-45B7F5D7EC1A}", "Version", null) == null)
 			{
 				return false;
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Management;
-using System.Runtime.InteropServices;
 using DalroTo.VelmeBex.Printing;
 
 namespace DalroTo.VelmeBex.WMI
@@ -23,7 +22,7 @@ namespace DalroTo.VelmeBex.WMI
 				var output = license.InvokeMethod("CheckLicense", input, null);
 				return Convert.ToUInt32(output["ReturnValue"]) == 0 && output["Granted"] as bool? == true;
 			}
-			catch (Exception e) when (e is ManagementException || e is COMException)
+			catch (Exception)
 			{
 				return false;
 			}
