@@ -128,14 +128,34 @@ namespace Microsoft.ManagementConsole
 	public class SnapInInstaller : Installer
 	{
 		/// <summary>
-		/// Mono's Installer.Install runs neither OnBeforeInstall nor OnAfterInstall; they run here
-		/// around it, as on .NET.
+		/// Mono's Installer.Install and Uninstall run none of the OnBefore/OnAfter methods; they run
+		/// here around them, as on .NET.
 		/// </summary>
 		public override void Install(System.Collections.IDictionary stateSaver)
 		{
 			OnBeforeInstall(stateSaver);
 			base.Install(stateSaver);
 			OnAfterInstall(stateSaver);
+		}
+
+		public override void Uninstall(System.Collections.IDictionary savedState)
+		{
+			OnBeforeUninstall(savedState);
+			base.Uninstall(savedState);
+			OnAfterUninstall(savedState);
+		}
+
+		/// <summary>
+		/// Removes the registration (FX:{guid}) of each snap-in of the installer's assembly, as MMC's
+		/// does. Here, not in Uninstall: Mono's installutil /u runs OnBeforeUninstall, Install and
+		/// OnAfterUninstall.
+		/// </summary>
+		protected override void OnAfterUninstall(System.Collections.IDictionary savedState)
+		{
+			base.OnAfterUninstall(savedState);
+			foreach (var type in GetType().Assembly.GetTypes())
+				foreach (SnapInSettingsAttribute settings in type.GetCustomAttributes(typeof(SnapInSettingsAttribute), false))
+					Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\MMC\SnapIns\FX:{" + settings.Guid + "}", false);
 		}
 	}
 }

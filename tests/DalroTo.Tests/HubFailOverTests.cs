@@ -85,6 +85,8 @@ namespace DalroTo.Tests
 			Assert.Equal("HUBCLOUDMGMT.exe", hub.GetValue("NameString"));
 			Assert.Equal(typeof(DalroTo.Hub.MMC.CysaRelSnapIn).Assembly.GetName().Version.ToString(), hub.GetValue("Version"));
 			Assert.Equal(1, failOver.GetValue("SuppressActionsPane"));
+			new DalroTo.Hub.MMC.CysaRelSnapIn().Uninstall(new Hashtable());
+			Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4577D3A5-7E14-48EC-AD42-A1C80A451E1E}"));
 		}
 
 		[Fact]
