@@ -239,6 +239,7 @@ namespace Microsoft.ManagementConsole.Internal
 		{
 			if (!loaded || closing)
 				return;
+			var inTree = new HashSet<ScopeNode>();
 			lock (attached)
 			{
 				var pending = new Stack<ScopeNode>();
@@ -246,6 +247,7 @@ namespace Microsoft.ManagementConsole.Internal
 				while (pending.Count > 0)
 				{
 					var node = pending.Pop();
+					inTree.Add(node);
 					bool known;
 					lock (treeLock)
 						known = attached.ContainsKey(node);
@@ -254,6 +256,14 @@ namespace Microsoft.ManagementConsole.Internal
 					foreach (var child in Children(node))
 						pending.Push(child);
 				}
+			}
+			// As in MMC, the parent of a removed node that was selected is selected.
+			var selected = SelectedNode;
+			if (selected != null && !inTree.Contains(selected))
+			{
+				while (selected.Parent != null && !inTree.Contains(selected))
+					selected = selected.Parent;
+				Select(selected);
 			}
 			Window?.Redraw();
 		}

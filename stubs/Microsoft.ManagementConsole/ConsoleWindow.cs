@@ -25,7 +25,7 @@ namespace Microsoft.ManagementConsole.Internal
 		{
 			this.engine = engine;
 			Text = "Console Root - DalroTo console";
-			ClientSize = new Size(1100, 700);
+			ClientSize = new Size(1230, 700);
 			images.Images.Add(new Bitmap(16, 16));
 			tree.ImageList = images;
 			tree.AfterSelect += (s, e) => Queue(() => engine.Select((ScopeNode)e.Node.Tag));
@@ -54,14 +54,16 @@ namespace Microsoft.ManagementConsole.Internal
 			var main = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
 			main.Panel1.Controls.Add(tree);
 			main.Panel2.Controls.Add(right);
-			var statusBar = new StatusStrip();
+			// Mono sizes a status strip to its items, and an empty label is a few pixels high.
+			var statusBar = new StatusStrip { AutoSize = false, Height = 24 };
 			statusBar.Items.Add(status);
 
 			Controls.Add(main);
 			Controls.Add(menu);
 			Controls.Add(statusBar);
 			MainMenuStrip = menu;
-			Load += (s, e) => { main.SplitterDistance = 260; right.SplitterDistance = right.Width - 220; };
+			// The result pane is 800 pixels wide, as wide as the widest view (the fail-over view of 003).
+			Load += (s, e) => { main.SplitterDistance = 230; right.SplitterDistance = right.Width - 180; };
 		}
 
 		/// <summary>Runs a call into the engine off the window's thread; a failure shows in the status bar.</summary>
@@ -82,6 +84,18 @@ namespace Microsoft.ManagementConsole.Internal
 				Queue(engine.Close);
 			}
 			base.OnFormClosing(e);
+		}
+
+		/// <summary>
+		/// Mono's modal dialogs (sheets, message boxes) disable and enable every open form from their
+		/// own thread; the window's controls follow the change on the window's thread.
+		/// </summary>
+		protected override void OnEnabledChanged(EventArgs e)
+		{
+			if (InvokeRequired)
+				BeginInvoke((MethodInvoker)(() => base.OnEnabledChanged(e)));
+			else
+				base.OnEnabledChanged(e);
 		}
 
 		internal void CloseWindow()
@@ -117,9 +131,13 @@ namespace Microsoft.ManagementConsole.Internal
 			BeginInvoke((MethodInvoker)(() =>
 			{
 				redrawPending = false;
+				var selected = tree.SelectedNode?.Tag as ScopeNode;
 				tree.BeginUpdate();
 				SyncNodes(tree.Nodes, new[] { engine.Root });
 				tree.EndUpdate();
+				// A removed node's item gives the selection to the node the engine selected instead.
+				if (selected != null && Find(tree.Nodes, selected) == null)
+					tree.SelectedNode = Find(tree.Nodes, engine.SelectedNode);
 				RedrawActions();
 				engine.ShowDescription();
 			}));
@@ -146,6 +164,17 @@ namespace Microsoft.ManagementConsole.Internal
 				item.SelectedImageIndex = ImageIndex(node.SnapIn, node.SelectedImageIndex != 0 ? node.SelectedImageIndex : node.ImageIndex);
 				SyncNodes(item.Nodes, engine.Children(node));
 			}
+		}
+
+		static TreeNode Find(TreeNodeCollection items, ScopeNode node)
+		{
+			foreach (TreeNode item in items)
+			{
+				var found = item.Tag == node ? item : Find(item.Nodes, node);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		int ImageIndex(NamespaceSnapInBase snapIn, int index)
@@ -200,7 +229,7 @@ namespace Microsoft.ManagementConsole.Internal
 				var action = item as Action;
 				if (action == null)
 				{
-					actionsPane.Controls.Add(new Label { Height = 2, Width = 180, BorderStyle = BorderStyle.Fixed3D });
+					actionsPane.Controls.Add(new Label { Height = 2, Width = 160, BorderStyle = BorderStyle.Fixed3D });
 					continue;
 				}
 				AddLink(action.DisplayName, action.Description, action.Enabled, () => engine.Trigger(action));

@@ -69,6 +69,8 @@ namespace Microsoft.ManagementConsole
 					var tab = new TabPage(page.Title ?? string.Empty);
 					if (page.Control != null)
 					{
+						// The sheet is as large as its largest page (with room for the tabs and buttons).
+						Form.ClientSize = new Size(Math.Max(Form.ClientSize.Width, page.Control.Width + 16), Math.Max(Form.ClientSize.Height, page.Control.Height + 70));
 						page.Control.Dock = DockStyle.Fill;
 						tab.Controls.Add(page.Control);
 					}

@@ -27,7 +27,6 @@ namespace Microsoft.ManagementConsole.Internal
 
 		readonly Thread thread;
 		Control marshal;
-
 		/// <summary>Exceptions thrown by posted calls and event handlers on this thread.</summary>
 		public static event Action<Exception> Error;
 
@@ -47,7 +46,14 @@ namespace Microsoft.ManagementConsole.Internal
 				marshal = new HiddenForm();
 				var handle = marshal.Handle;
 				ready.Set();
-				Application.Run(new ApplicationContext((Form)marshal));
+				// Mono's X11 driver shares one hover timer among the threads' loops; a race on it
+				// can throw out of a loop, which then goes on.
+				var context = new ApplicationContext((Form)marshal);
+				while (true)
+				{
+					try { Application.Run(context); break; }
+					catch (Exception e) { Report(e); }
+				}
 			});
 			thread.Name = name;
 			thread.IsBackground = true;

@@ -25,6 +25,12 @@ namespace DalroTo.StandIn
 		static ComFactory factory;
 		static StartModeSetter setter;
 
+		[DllImport("__Internal")]
+		static extern IntPtr mono_image_loaded(string name);
+
+		[DllImport("__Internal")]
+		static extern void mono_dllmap_insert(IntPtr assembly, string dll, string function, string targetDll, string targetFunction);
+
 		/// <summary>Registers the callbacks (of the calling application domain); the console does this at start, a test through the same call.</summary>
 		public static void Register()
 		{
@@ -32,6 +38,12 @@ namespace DalroTo.StandIn
 			setter = SetStartMode;
 			DalroToRegisterComFactory(factory);
 			DalroToRegisterStartModeSetter(setter);
+			// Mono's X11 driver takes XIfEvent from win32.c (the entry inserted last is found first,
+			// and a function's entry must follow the library's).
+			var forms = mono_image_loaded(typeof(System.Windows.Forms.Control).Assembly.GetName().Name);
+			var library = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Win32).Assembly.Location), Library);
+			mono_dllmap_insert(forms, "libX11", "XIfEvent", library, "DalroToXIfEvent");
+			mono_dllmap_insert(forms, "libX11", null, "libX11.so.6", null);
 		}
 
 		static int CreateInstance(ref Guid clsid, ref Guid iid, out IntPtr instance)

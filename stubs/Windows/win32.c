@@ -3,6 +3,7 @@
  * isn't here: memory handles are plain pointers, there is no window manager behind user32, gdi32
  * answers for a 96 DPI screen, and COM class creation and service configuration are handed to
  * managed callbacks (Win32.cs) that the console and the tests register. */
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -138,4 +139,21 @@ int TPADLLWriteDatabase(const WCHAR *data, const WCHAR *path)
 	fwrite(data, 2, chars, file);
 	fclose(file);
 	return 0;
+}
+
+/* libX11, for Mono's X11 driver (not Windows): after a scroll (XCopyArea) the driver waits with
+ * XIfEvent for the window's NoExpose or GraphicsExpose event. Here every snap-in thread reads the
+ * display's events, so another thread may take that event first and the wait would never end: it
+ * ends after 200 ms with a NoExpose event. */
+typedef int (*x_predicate)(void *display, void *event, void *arg);
+void DalroToXIfEvent(void *display, long *event, x_predicate predicate, void *arg)
+{
+	static int (*check)(void *, void *, x_predicate, void *);
+	if (!check)
+		check = (int (*)(void *, void *, x_predicate, void *))dlsym(dlopen("libX11.so.6", RTLD_LAZY), "XCheckIfEvent");
+	for (int waited = 0; waited < 200; waited++, usleep(1000))
+		if (check(display, event, predicate, arg))
+			return;
+	memset(event, 0, 24 * sizeof(long));
+	*(int *)event = 14; /* NoExpose */
 }

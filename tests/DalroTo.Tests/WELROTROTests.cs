@@ -103,6 +103,8 @@ namespace DalroTo.Tests
 					engine.Select(node);
 					engine.Trigger(engine.NodeActions.OfType<Microsoft.ManagementConsole.Action>().Single(a => a.DisplayName == "Remove"));
 					Assert.Empty(engine.Children(LorlaTia(engine)));
+					// As in MMC, the parent of the removed node is selected.
+					ConsoleExtensions.WaitUntil(() => engine.SelectedNode == LorlaTia(engine));
 					Assert.Empty(EVTERIARegister.Instance.MountedExtensions);
 				}
 			});
