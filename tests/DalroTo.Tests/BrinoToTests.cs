@@ -36,7 +36,14 @@ namespace DalroTo.Tests
 		static void WithDialog(ConsoleEngine engine, System.Action open, Func<Form, bool> match, Action<Form> answer)
 		{
 			var opened = Task.Run(() => engine.Run(Node(engine), open));
-			Dialogs.On(Dialogs.Wait(match), answer);
+			var dialog = Dialogs.Wait(match);
+			try { Dialogs.On(dialog, answer); }
+			catch
+			{
+				// A failed answer closes the dialog, so that the test fails instead of hanging.
+				Dialogs.Close(dialog, DialogResult.Cancel);
+				throw;
+			}
 			opened.Wait();
 		}
 
@@ -83,6 +90,15 @@ namespace DalroTo.Tests
 			});
 		}
 
+		/// <summary>Types an authentication key into a row's cell: the current cell moves there (ending an edit), edits and ends.</summary>
+		static void Type(DataGridView grid, int row, string authKey)
+		{
+			grid.CurrentCell = grid["AuthID", row];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = authKey;
+			grid.EndEdit();
+		}
+
 		[Fact]
 		public void TheClientEditorCreatesEditsAndDeletesSessions()
 		{
@@ -93,23 +109,25 @@ namespace DalroTo.Tests
 					var pane = Pane(engine);
 					WithDialog(engine, () => Controls.ContextMenu(Controls.Named<ListView>(pane, "lvTPClients"), "Configure connections"), f => f is EditClientListDialog, dialog =>
 					{
+						// Typed into the grid's cells as a user does: an edit, two new rows, a deletion.
 						var grid = Controls.Named<DataGridView>(dialog, "dgvMain");
-						var rows = (BindingSource)grid.DataSource;
-						var clients = rows.Cast<BindingSourceClient>().ToList();
-						clients.Single(c => c.TPUID == 1001).AuthId = "777";
-						var added = (BindingSourceClient)rows.AddNew();
-						added.TPUID = 3001;
-						added.AuthId = "55";
-						rows.EndEdit();
+						var clients = ((BindingSource)grid.DataSource).Cast<BindingSourceClient>().ToList();
+						Type(grid, clients.FindIndex(c => c.TPUID == 1001), "777");
+						foreach (var tpuid in new[] { "3001", "3002" })
+						{
+							Controls.Press(dialog, "+");
+							grid.EditingControl.Text = tpuid;
+							Type(grid, grid.CurrentCell.RowIndex, "55");
+						}
 						grid.ClearSelection();
-						grid.Rows[clients.IndexOf(clients.Single(c => c.TPUID == 1002))].Selected = true;
+						grid.Rows[clients.FindIndex(c => c.TPUID == 1002)].Selected = true;
 						Controls.Press(dialog, "X");
 						Controls.Press(dialog, "OK");
 					});
 					var sessions = Sessions(".").ToDictionary(s => Convert.ToUInt32(s["TPUID"]), s => Convert.ToUInt32(s["AuthKey"]));
-					Assert.Equal(new uint[] { 1001, 3001 }, sessions.Keys.OrderBy(k => k).ToArray());
+					Assert.Equal(new uint[] { 1001, 3001, 3002 }, sessions.Keys.OrderBy(k => k).ToArray());
 					Assert.Equal(777u, sessions[1001]);
-					Assert.Equal(55u, sessions[3001]);
+					Assert.Equal(55u, sessions[3002]);
 				}
 			});
 		}

@@ -122,6 +122,7 @@ namespace Dalroto.VelmeBex.BrinoTo
         private System.Windows.Forms.DataGridViewCheckBoxColumn ThinClient;
 
         private System.Windows.Forms.Button btnDelete;
+        private System.Windows.Forms.Button btnNew;
         private System.Windows.Forms.DataGridView dgvMain;
 
         private System.ComponentModel.IContainer components;
@@ -232,6 +233,7 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.btnOk = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.btnDelete = new System.Windows.Forms.Button();
+            this.btnNew = new System.Windows.Forms.Button();
             this.lDesc = new System.Windows.Forms.Label();
             this.lCompName = new System.Windows.Forms.Label();
             this.btnApply = new System.Windows.Forms.Button();
@@ -243,6 +245,8 @@ namespace Dalroto.VelmeBex.BrinoTo
             // dgvMain
             // 
             this.dgvMain.AllowUserToOrderColumns = true;
+            // Rows are added with btnNew: Mono's grid loses what is typed into its new-row line.
+            this.dgvMain.AllowUserToAddRows = false;
             resources.ApplyResources(this.dgvMain, "dgvMain");
             this.dgvMain.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
             this.dgvMain.BackgroundColor = System.Drawing.SystemColors.Window;
@@ -369,6 +373,14 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.btnDelete.UseVisualStyleBackColor = true;
             this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
             // 
+            // btnNew
+            // 
+            this.btnNew.FlatAppearance.BorderSize = 0;
+            resources.ApplyResources(this.btnNew, "btnNew");
+            this.btnNew.Name = "btnNew";
+            this.btnNew.UseVisualStyleBackColor = true;
+            this.btnNew.Click += new System.EventHandler(this.btnNew_Click);
+            // 
             // lDesc
             // 
             resources.ApplyResources(this.lDesc, "lDesc");
@@ -404,6 +416,7 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.Controls.Add(this.lCompName);
             this.Controls.Add(this.lDesc);
             this.Controls.Add(this.btnDelete);
+            this.Controls.Add(this.btnNew);
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOk);
             this.Controls.Add(this.dgvMain);
@@ -614,6 +627,17 @@ namespace Dalroto.VelmeBex.BrinoTo
 
         }
         #endregion
+
+        /// <summary>
+        /// Adds a client row (a DefaultClient, through OnAddingNew) and starts editing its TPUID.
+        /// </summary>
+        private void btnNew_Click(object sender, EventArgs e)
+        {
+            object client = m_source.AddNew();
+            m_source.EndEdit();
+            dgvMain.CurrentCell = dgvMain[TPUID.Index, m_source.IndexOf(client)];
+            dgvMain.BeginEdit(true);
+        }
 
         private void btnRefresh_Click(object sender, EventArgs e)
         {
