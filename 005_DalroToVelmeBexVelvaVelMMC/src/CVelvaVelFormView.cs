@@ -378,14 +378,16 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                     //
                     // step 3: ask if we want to continue ha modes update when mode or other service settings change
                     //
-                    var result = MessageBox.Show(
+                    // Asked on the snap-in's thread, owned by the progress dialog that is modal
+                    // there: a message box of this worker thread would take no input.
+                    var result = (DialogResult)ScopeNode.SnapIn.Invoke((Func<DialogResult>)(() => MessageBox.Show(m_Progress,
                                                  string.Format(
                                                                Localization.GetInstance()
                                                                            .GetResourceString(
                                                                                               "SEND_CONF_RESTART_SVC_CHOICE"),
                                                                all_servers[i]),
                                                  Localization.GetInstance().GetResourceString("MESSAGEBOX_Header"),
-                                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error);
+                                                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error)), null);
                     // Cancel stops the whole push: this host's settings are still applied to
                     // config_data but not stored, and the loop goes on to the remaining hosts
                     // without storing them either, because e.Cancel stays set.

@@ -47,12 +47,13 @@ namespace Microsoft.ManagementConsole.Internal
 				var handle = marshal.Handle;
 				ready.Set();
 				// Mono's X11 driver shares one hover timer among the threads' loops; a race on it
-				// can throw out of a loop, which then goes on.
+				// can throw out of a loop (not out of a snap-in's code: that is reported above),
+				// which then goes on.
 				var context = new ApplicationContext((Form)marshal);
 				while (true)
 				{
 					try { Application.Run(context); break; }
-					catch (Exception e) { Report(e); }
+					catch (Exception e) { Console.Error.WriteLine(e); }
 				}
 			});
 			thread.Name = name;

@@ -93,6 +93,38 @@ namespace DalroTo.Tests
 		{
 			On(form, f => { f.DialogResult = result; f.Close(); });
 		}
+
+		[System.Runtime.InteropServices.DllImport("libX11.so.6")]
+		static extern IntPtr XOpenDisplay(IntPtr name);
+
+		[System.Runtime.InteropServices.DllImport("libX11.so.6")]
+		static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, long mask, long[] xevent);
+
+		[System.Runtime.InteropServices.DllImport("libX11.so.6")]
+		static extern int XCloseDisplay(IntPtr display);
+
+		/// <summary>
+		/// Clicks a button through the X server, as the mouse does: press and release in its middle
+		/// reach the button's window like a user's, and its thread has to take them.
+		/// </summary>
+		public static void ClickThroughX(Button button)
+		{
+			var hwnd = typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+			var target = hwnd.GetMethod("ObjectFromHandle", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { button.Handle });
+			var window = (IntPtr)hwnd.GetProperty("ClientWindow").GetValue(target);
+			var display = XOpenDisplay(IntPtr.Zero);
+			foreach (var type in new[] { 4, 5 }) // ButtonPress, ButtonRelease
+			{
+				var xevent = new long[24];
+				xevent[0] = type;
+				xevent[4] = window.ToInt64();
+				xevent[8] = button.Width / 2 | (long)(button.Height / 2) << 32;
+				xevent[10] = (type == 5 ? 0x100 : 0) | 1L << 32; // state (Button1Mask on release), button 1
+				xevent[11] = 1; // same screen
+				XSendEvent(display, window, false, 0, xevent);
+			}
+			XCloseDisplay(display);
+		}
 	}
 
 	public static class ConsoleExtensions

@@ -163,7 +163,14 @@ namespace DalroTo.Tests
 					var send = Task.Run(() => engine.Trigger(Action(engine, 1)));
 					var question = Dialogs.WaitMessageBox();
 					Assert.Contains("PRINTSRV2", Dialogs.MessageText(question));
-					Dialogs.Close(question, DialogResult.Yes);
+					// The question belongs to the loop of the progress dialog on the snap-in's thread,
+					// which takes the user's input; then it is answered with the mouse.
+					var asked = engine.Run(Node(engine), () => !question.InvokeRequired);
+					if (!asked)
+						Dialogs.Close(question, DialogResult.Cancel);
+					Assert.True(asked);
+					Dialogs.ClickThroughX(Controls.All<Button>(question).Single(b => b.Text == "Yes"));
+					ConsoleExtensions.WaitUntil(() => !question.Visible);
 					var done = Dialogs.WaitMessageBox();
 					Assert.Equal("The configuration was sent successfully.", Dialogs.MessageText(done));
 					Dialogs.Close(done, DialogResult.OK);
