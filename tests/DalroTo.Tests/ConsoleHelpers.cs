@@ -118,8 +118,8 @@ namespace DalroTo.Tests
 				var xevent = new long[24];
 				xevent[0] = type;
 				xevent[4] = window.ToInt64();
-				xevent[8] = button.Width / 2 | (long)(button.Height / 2) << 32;
-				xevent[10] = (type == 5 ? 0x100 : 0) | 1L << 32; // state (Button1Mask on release), button 1
+				xevent[8] = (long)(button.Width / 2) | (long)(button.Height / 2) << 32;
+				xevent[10] = (type == 5 ? 0x100L : 0L) | 1L << 32; // state (Button1Mask on release), button 1
 				xevent[11] = 1; // same screen
 				XSendEvent(display, window, false, 0, xevent);
 			}

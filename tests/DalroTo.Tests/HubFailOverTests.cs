@@ -127,10 +127,12 @@ namespace DalroTo.Tests
 						mode.SelectedItem = EntityDataType.LoadBalanced;
 						typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mode, new object[] { EventArgs.Empty });
 						var grid = Controls.Named<HAGroupGridView>(editor, "haGroupGridView");
-						grid[1, 0].Value = "Floor1a";
+						grid[1, 1].Value = "Floor2a";
+						// "Delete group" of the context menu, while a click has a cell of that group in its editor.
 						grid.ClearSelection();
-						grid[0, 1].Selected = true;
-						Controls.Named<Button>(editor, "btnRemoveRow").PerformClick();
+						grid.CurrentCell = grid[1, 0];
+						grid.BeginEdit(true);
+						((GroupEditingContextMenuStrip)typeof(GroupEditor).GetProperty("GridContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).RemoveRow.PerformClick();
 						Controls.Named<Button>(editor, "btnAddRow").PerformClick();
 						grid[0, 1].Value = "CLIENT07,CLIENT08";
 						grid[1, 1].Value = "Floor3";
@@ -138,7 +140,7 @@ namespace DalroTo.Tests
 					});
 					open.Wait();
 					ConsoleExtensions.WaitUntil(() => Groups().Contains("Floor3=CLIENT07,CLIENT08"));
-					Assert.Equal(new[] { "Floor1a=CLIENT01,CLIENT02", "Floor3=CLIENT07,CLIENT08" }, Groups());
+					Assert.Equal(new[] { "Floor2a=CLIENT03,CLIENT04,CLIENT05", "Floor3=CLIENT07,CLIENT08" }, Groups());
 					Assert.Equal(0u, GlobalExtension()["HA3Mode"]);
 				}
 			});

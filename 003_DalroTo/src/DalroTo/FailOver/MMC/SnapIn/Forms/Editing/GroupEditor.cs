@@ -471,6 +471,9 @@ namespace DalroTo.FailOver.MMC.SnapIn.Forms.Editing
         {
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...Begin", "DataGrid_DeleteRow");
 
+            // An open cell editor is ended first; else it commits its text into the row that
+            // moves up into its place.
+            haGroupGridView.EndEdit();
             var toDelete = new List<DataGridViewRow>();
             // This is the lowest selected row index, or 0 when nothing is selected. Deleted rows
             // are gathered first, since removing items changes the row indexes.
