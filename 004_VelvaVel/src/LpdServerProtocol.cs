@@ -381,7 +381,7 @@ namespace VelvaVel
 
             /// <summary>
             /// Reads byte by byte so nothing after the LF is consumed, leaving following file
-            /// contents in the stream. The LF is dropped, and the bytes are decoded as UTF-8. End
+            /// contents in the stream. The LF is dropped, and the bytes are decoded as ISO-8859-1. End
             /// of stream returns what was read so far, or an empty string if nothing was read.
             /// </summary>
             private string ReadLine()

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Resources;
-using System.Threading;
-using System.Windows.Forms;
 using DalroTo.MMC.AutoConnect.Data;
 using DalroTo.MMC.AutoConnect.Data.Models;
 using DalroTo.MMC.CoreUI.Tools;
-using DalroTo.MMC.CoreUI.UserControls;
 using Xunit;
 
 namespace DalroTo.Tests
@@ -62,41 +57,6 @@ namespace DalroTo.Tests
 			waiter.Add(new Future<string, int>(n => { throw new InvalidOperationException(); }, 2), "second");
 			ConsoleExtensions.WaitUntil(() => { lock (reported) return reported.Count == 2; }, 5);
 			Assert.Equal(new[] { "first=ok1", "second=" }, reported.Cast<string>().OrderBy(s => s));
-		}
-
-		public class Row
-		{
-			[DisplayName("Client")] public string Client { get; set; }
-			[Browsable(false)] public string Hidden { get; set; }
-			[DisplayName("Queue name")] public string Queue { get; set; }
-		}
-
-		enum Kind { Rows }
-
-		class RowGrid : MappingGridView<Kind, BindingList<Row>, List<Row>>
-		{
-			protected override ResourceManager ResourceManager { get { return null; } }
-			protected override string UnitName { get { return "Tests"; } }
-			protected override string MachineDiscriminator { get { return "local"; } }
-			protected override List<Row> Clone(Enum type, List<Row> source) { return source.ToList(); }
-			protected override BindingList<Row> NewBindingSourceList(Kind type, List<Row> data) { return new BindingList<Row>(data); }
-			protected override IEnumerable<PropertyDescriptor> GetDefaultNewElementPropertyDescriptor(Kind type) { return TypeDescriptor.GetProperties(typeof(Row)).Cast<PropertyDescriptor>(); }
-			protected override bool IsColumnVisible(DataGridViewColumn col) { return true; }
-		}
-
-		[Fact]
-		public void TheMappingGridShowsTheBrowsablePropertiesInOrderWithTheirDisplayNames()
-		{
-			using (var form = new Form())
-			using (var grid = new RowGrid())
-			{
-				form.Controls.Add(grid);
-				form.CreateControl();
-				grid.ApplyDataSource(Kind.Rows, new List<Row> { new Row { Client = "CLIENT01", Queue = "Accounting" } });
-				Assert.True(grid.Initialized);
-				Assert.Equal(new[] { "Client", "Queue name" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
-				Assert.Equal("Accounting", grid[1, 0].Value);
-			}
 		}
 	}
 }

@@ -99,22 +99,26 @@ namespace DalroTo.Tests
 		}
 
 		[Fact]
-		public void SendConfigurationWritesThePickedComputer()
+		public void SendConfigurationWritesThePickedComputers()
 		{
 			Isolated.Run(() =>
 			{
 				using (var engine = StartConsole())
 				{
 					View(engine);
-					DalroTo.StandIn.ObjectPicker.Choose("PRINTSRV2");
+					// A group of the directory stands for its member computers.
+					DalroTo.StandIn.ObjectPicker.Choose("Print Servers");
 					var send = Task.Run(() => engine.Trigger(Action(engine, 3)));
 					var done = Dialogs.WaitMessageBox();
 					Assert.Equal("The configuration was sent successfully.", Dialogs.MessageText(done));
 					Dialogs.Close(done, DialogResult.OK);
 					send.Wait();
-					var gateway = Gateway("PRINTSRV2");
-					Assert.Equal(3389, gateway["VCGPort"]);
-					Assert.Equal(new[] { "10.0.0.2", "10.0.0.10", "192.168.1.5" }, (string[])gateway["IPList"]);
+					foreach (var server in new[] { "PRINTSRV1", "PRINTSRV2" })
+					{
+						var gateway = Gateway(server);
+						Assert.Equal(3389, gateway["VCGPort"]);
+						Assert.Equal(new[] { "10.0.0.2", "10.0.0.10", "192.168.1.5" }, (string[])gateway["IPList"]);
+					}
 				}
 			});
 		}
