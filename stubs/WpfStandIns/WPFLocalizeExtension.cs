@@ -1,6 +1,6 @@
 // Stand-in for the WPFLocalizeExtension library (not served by any registry): localized texts from a
 // resx dictionary for code (LocExtension.ResolveLocalizedValue) and XAML ({lex:Loc KEY}), in the
-// culture of LocalizeDictionary.
+// culture of LocalizeDictionary; XAML targets follow its changes.
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Threading;
+using System.Windows;
 using System.Windows.Markup;
 using WPFLocalizeExtension.Engine;
 using WPFLocalizeExtension.Providers;
@@ -84,7 +85,30 @@ namespace WPFLocalizeExtension.Extensions
             return found is T;
         }
 
+        /// <summary>
+        /// The text now; on a dependency property also the text of each later culture of
+        /// LocalizeDictionary, as the library keeps its targets up to date (held weakly).
+        /// </summary>
         public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            if (serviceProvider?.GetService(typeof(IProvideValueTarget)) is IProvideValueTarget target
+                && target.TargetObject is DependencyObject element && target.TargetProperty is DependencyProperty property)
+            {
+                var weak = new WeakReference<DependencyObject>(element);
+                PropertyChangedEventHandler update = null;
+                update = (sender, args) =>
+                {
+                    if (weak.TryGetTarget(out var alive))
+                        alive.Dispatcher.BeginInvoke((Action)(() => alive.SetValue(property, Text())));
+                    else
+                        LocalizeDictionary.Instance.PropertyChanged -= update;
+                };
+                LocalizeDictionary.Instance.PropertyChanged += update;
+            }
+            return Text();
+        }
+
+        private string Text()
         {
             return ResolveLocalizedValue(out string text) ? text : string.Empty;
         }

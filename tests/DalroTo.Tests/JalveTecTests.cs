@@ -169,6 +169,29 @@ namespace DalroTo.Tests
 		}
 
 		[Fact]
+		public void TheChosenLanguageGivesItsTranslations()
+		{
+			var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+			var localization = new LocalizationService(new SettingsLocalizationPersistance(new MockDalroToRegistryBackend()));
+			try
+			{
+				// As the language list of the About page sets it: a regional culture stands for its language.
+				var settings = new CfgViewModel(localization, new MockDalroToRegistryBackend());
+				settings.Language = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+				Assert.Equal("de", localization.SelectedLanguage.Name);
+				Assert.Equal("Übersicht", localization.GetLocalizedString("APP_HEADING_SUMMARY"));
+				Assert.Equal("Farbdruck möglich", FltItemViewModel.FilterColor.Label);
+				settings.Language = System.Globalization.CultureInfo.GetCultureInfo("it");
+				Assert.Equal("Riepilogo", localization.GetLocalizedString("APP_HEADING_SUMMARY"));
+			}
+			finally
+			{
+				localization.SetLocale("en");
+				System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+			}
+		}
+
+		[Fact]
 		public void FilterKeywordsMatchTheirPropertiesAndOtherTextBecomesARecentSearch()
 		{
 			Func<string, bool, bool, IPrinterItemViewModel> item = (name, color, duplex) =>

@@ -30,19 +30,20 @@ namespace JalveTec.Services
         public void ShowTrayWithBalloonInfo()
         {
             var appName = locSvc.GetLocalizedString("APP_SHELL_HANDLER_BALLOON");
+            // The state comes first: it puts the icon in the tray, and a balloon shows only there.
+            State = TrayServiceState.TrayAndClosing;
             // Balloon shows for 5000 ms. Its body is the tray text, the description cut to 63
             // characters.
             trayHandler.ShowBalloonTip(5000, appName, trayHandler.Text, ToolTipIcon.Info);
-            State = TrayServiceState.TrayAndClosing;
         }
 
         public void ShowTrayWithBalloonWarn()
         {
             var appName = locSvc.GetLocalizedString("APP_SHELL_HANDLER_BALLOON");
             var onOrErrors = locSvc.GetLocalizedString("ONE_OR_MORE_ERRORS_OCCURED");
-            trayHandler.ShowBalloonTip(5000, appName, onOrErrors, ToolTipIcon.Warning);
             // AppInTray makes ExceptionQueueService keep further exceptions queued.
             State = TrayServiceState.AppInTray;
+            trayHandler.ShowBalloonTip(5000, appName, onOrErrors, ToolTipIcon.Warning);
         }
 
         public void HideTray()

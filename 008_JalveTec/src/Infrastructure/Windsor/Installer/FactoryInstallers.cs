@@ -28,8 +28,7 @@ namespace JalveTec.Infrastructure.Windsor.Installer
             yield return Component.For<Func<PrinterModel, IPrinterItemViewModel>>().UsingFactoryMethod(
                 k => new Func<PrinterModel, IPrinterItemViewModel>(initial => k.Resolve<IPrinterItemViewModel>(Arguments.FromProperties(new { model = initial })))).LifestyleSingleton();
 
-            // The property name "displayName" must match the group view model constructor
-            // parameter.
+            // The property name "name" must match the group view model constructor parameter.
             yield return Component.For<Func<string, IPrinterGroupItemViewModel>>().UsingFactoryMethod(
                 k => new Func<string, IPrinterGroupItemViewModel>(name => k.Resolve<IPrinterGroupItemViewModel>(Arguments.FromProperties(new { name })))).LifestyleSingleton();
 
