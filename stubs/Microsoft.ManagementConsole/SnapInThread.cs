@@ -27,6 +27,7 @@ namespace Microsoft.ManagementConsole.Internal
 
 		readonly Thread thread;
 		Control marshal;
+
 		/// <summary>Exceptions thrown by posted calls and event handlers on this thread.</summary>
 		public static event Action<Exception> Error;
 
