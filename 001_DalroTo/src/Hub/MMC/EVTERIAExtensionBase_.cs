@@ -150,7 +150,7 @@ namespace DalroTo.Hub.MMC
             byte[] data = item?.GetData();
             var server = data != null ? Encoding.Unicode.GetString( data ) : string.Empty;
             // Strips leading NULs and UNC backslashes, so "\\\\srv" becomes "srv".
-            server = server.TrimStart( '\0', '\\' );
+            server = server.TrimStart( '\0', '\\' ).TrimEnd( '\0' );
             Log.Info( @"Server name: " + server );
             Log.Trace( MethodBase.GetCurrentMethod().Name + " ...End" );
             return server;
