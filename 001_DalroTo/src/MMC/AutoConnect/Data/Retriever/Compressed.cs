@@ -52,7 +52,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
             if (decompressType_ == DecompressType.GZip)
                 memStr = new GZipStream(new MemoryStream(compressed), CompressionMode.Decompress);
             else if (decompressType_ == DecompressType.Zlib)
-                memStr = new DeflateStream(new MemoryStream(compressed), CompressionMode.Decompress);
+                memStr = new DeflateStream(new MemoryStream(compressed, 2, compressed.Length - 2), CompressionMode.Decompress);
 
             var decompressed = GetString(ReadWholeStream(memStr));
             return decompressed;
@@ -93,9 +93,8 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         public static string GetString(byte[] bytes, int index = 0, int count = -1)
         {
             count = count == -1 ? bytes.Length : count;
-            // One extra char is allocated, so the result carries a trailing '\0'; an odd byte
-            // count also leaves a partly filled last char.
-            char[] chars = new char[count / sizeof(char) + 1];
+            // An odd byte count leaves a partly filled last char.
+            char[] chars = new char[(count + 1) / sizeof(char)];
             Buffer.BlockCopy(bytes, index, chars, 0, count);
             return new string(chars);
         }
@@ -113,9 +112,8 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                 ms.Write(data, 0, bytesRead);
             } while (bytesRead > 0);
 
-            // GetBuffer returns the whole internal buffer, which may include unused zero bytes
-            // past the data length.
-            return ms.GetBuffer();
+            // ToArray returns only the bytes written, without unused space past the data length.
+            return ms.ToArray();
         }
     }
 }
