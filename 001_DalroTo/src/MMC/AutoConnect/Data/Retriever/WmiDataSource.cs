@@ -239,7 +239,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
             var instance = GetFirstWmiClassInstance(classType);
 
             var gpProperty = $"isgp_{property}";
-            if (instance.Properties.Cast<PropertyData>().Any(p => p.Name == gpProperty) && Convert.ToBoolean(instance[gpProperty]))
+            if (instance != null && instance.Properties.Cast<PropertyData>().Any(p => p.Name == gpProperty) && Convert.ToBoolean(instance[gpProperty]))
                 return true;
 
             return false;
@@ -283,7 +283,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         /// </summary>
         public IEnumerable<Dictionary<string, T>> QueryInstances<T>(ClassType classType, string nameSpace, string query, params string[] propertyNames)
         {
-            return QueryInstances(classType, nameSpace, query).Select(o =>
+            return (QueryInstances(classType, nameSpace, query) ?? Enumerable.Empty<ManagementObject>()).Select(o =>
             {
                 if (o == null)
                     return null;
