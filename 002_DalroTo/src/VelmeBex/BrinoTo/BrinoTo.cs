@@ -98,11 +98,11 @@ namespace Dalroto.VelmeBex.BrinoTo
 			this.LargeImages.Add((Icon)rm.GetObject("Connection_SnapIn"));
 			this.SmallImages.Add((Icon)rm.GetObject("Connection_SnapIn"));
 
-			// No node is added when the machine name is empty or the TPConnect service is not
+			// No node is added when a machine name is given and the TPConnect service is not
 			// found there.
 			string server = ReadServer();
 			// if the snapins has to be used on an other machine check the TPConnect service
-			if (server != null && !string.IsNullOrEmpty(server) && CheckService(server))
+			if (string.IsNullOrEmpty(server) || CheckService(server))
 				this.PrimaryNode.Children.Add(new TPConnectNode(server));
 		}
 
