@@ -130,10 +130,10 @@ namespace Dalroto.VelmeBex.BrinoTo
                     if( Convert.ToUInt32( activeObj["TPUID"].ToString() ) ==
                         Convert.ToUInt32( localObj["TPUID"].ToString() ) )
                     {
-                        // The key is parsed as a signed int and later cast to uint, so a value
-                        // above int.MaxValue throws here.
-                        if( Convert.ToInt32( activeObj["AuthKey"].ToString() ) ==
-                            Convert.ToInt32( localObj["AuthKey"].ToString() ) )
+                        // The key is parsed as an unsigned number, matching the type passed on
+                        // edit and create.
+                        if( Convert.ToUInt32( activeObj["AuthKey"].ToString() ) ==
+                            Convert.ToUInt32( localObj["AuthKey"].ToString() ) )
                         {
                             // tpuid and authkey were existing
                             found = true;
@@ -152,7 +152,7 @@ namespace Dalroto.VelmeBex.BrinoTo
                 if( edit )
                 {
                     m_wmimethods.EditInstance( Convert.ToUInt32( activeObj["TPUID"].ToString() ),
-                                               (uint)Convert.ToInt32( activeObj["AuthKey"].ToString() ) );
+                                               Convert.ToUInt32( activeObj["AuthKey"].ToString() ) );
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace Dalroto.VelmeBex.BrinoTo
                     {
                         // create entry
                         m_wmimethods.CreateInstance( Convert.ToUInt32( activeObj["TPUID"].ToString() ),
-                                                     (uint)Convert.ToInt32( activeObj["AuthKey"].ToString() ) );
+                                                     Convert.ToUInt32( activeObj["AuthKey"].ToString() ) );
                     }
                 }
             }
