@@ -577,7 +577,10 @@ namespace Dalroto.VelmeBex.BrinoTo
                         {
                             // A failed create stops the whole apply at this client: later clients
                             // are not written and no deletions run.
+                            MessageBox.Show(string.Format(LocalizedResources.GetString("MESSAGE_ERROR_NoConnection"), m_serverName),
+                                LocalizedResources.GetString("TITLE_ERROR_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                             this.Cursor = cs;
+                            this.DialogResult = DialogResult.None;
                             return;
                         }
                     }
