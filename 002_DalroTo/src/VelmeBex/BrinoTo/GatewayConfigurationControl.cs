@@ -198,10 +198,16 @@ namespace Dalroto.VelmeBex.BrinoTo
         {
             if (!string.IsNullOrEmpty(this.GC_TPSERVERCONN_EDIT.Text))
             {
-                // An empty box yields the default 4000 (0xfa0); any other text is parsed as
-                // decimal. Convert.ToInt32 throws OverflowException for digit strings above
-                // int.MaxValue, for example "99999999999".
-                return ((Convert.ToInt32(this.GC_TPSERVERCONN_EDIT.Text) == 0xfa0) ? 0xfa0 : Convert.ToInt32(this.GC_TPSERVERCONN_EDIT.Text));
+                // An empty box or non-numeric text yields the default 4000 (0xfa0); any other text
+                // is parsed as decimal. Convert.ToInt32 throws OverflowException for digit strings
+                // above int.MaxValue, for example "99999999999".
+                try
+                {
+                    return ((Convert.ToInt32(this.GC_TPSERVERCONN_EDIT.Text) == 0xfa0) ? 0xfa0 : Convert.ToInt32(this.GC_TPSERVERCONN_EDIT.Text));
+                }
+                catch (FormatException)
+                {
+                }
             }
             return 0xfa0;
         }
@@ -211,7 +217,13 @@ namespace Dalroto.VelmeBex.BrinoTo
             if (!string.IsNullOrEmpty(this.GC_CLIENTCONN_EDIT.Text))
             {
                 // Same rule as the server port, with 4001 (0xfa1) as the default for an empty box.
-                return ((Convert.ToInt32(this.GC_CLIENTCONN_EDIT.Text) == 0xfa1) ? 0xfa1 : Convert.ToInt32(this.GC_CLIENTCONN_EDIT.Text));
+                try
+                {
+                    return ((Convert.ToInt32(this.GC_CLIENTCONN_EDIT.Text) == 0xfa1) ? 0xfa1 : Convert.ToInt32(this.GC_CLIENTCONN_EDIT.Text));
+                }
+                catch (FormatException)
+                {
+                }
             }
             return 0xfa1;
         }
