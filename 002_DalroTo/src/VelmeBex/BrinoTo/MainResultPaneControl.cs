@@ -572,8 +572,8 @@ namespace Dalroto.VelmeBex.BrinoTo
 				m_scopeNode = curScopeNode;
 				m_scopeNode.MainControl = this;
 
-				// The handler is added to a static event and is never removed in the code shown,
-				// so the event keeps a reference to this control.
+				// The handler is added to a static event and removed again in Dispose, so the
+				// event keeps a reference to this control until then.
 				TPConnectNode.OnRefreshEvent += new System.EventHandler(RefreshAll);
 
 				lCompName.Text = m_scopeNode.GetServerName();
@@ -984,6 +984,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 		{
 			if( disposing )
 			{
+				TPConnectNode.OnRefreshEvent -= new System.EventHandler(RefreshAll);
 				if (components != null) 
 				{
 					components.Dispose();
