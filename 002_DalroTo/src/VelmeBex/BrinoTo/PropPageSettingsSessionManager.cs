@@ -361,26 +361,37 @@ namespace Dalroto.VelmeBex.BrinoTo
 			CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 54, LogLevel.Verbose, "Apply SessionManagerControlsettings", new object[0]);
 			// Nothing is written unless a field changed. Values are written one by one, and the
 			// first failure stops the rest, so earlier writes stay in place.
-			if (Dirty)
+			try
 			{
-				if (!m_wmimethods.InsertIntSetupData("ReconnectTO", sessionManagerControl.GetReconnTo()).IsSuccess()) {
-					CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 61, LogLevel.Error, "Insert ReconnectTO failed", new object[0]);
-					return false;
-				}
-
-				// In standalone mode only the reconnect timeout is written.
-				if (!sessionManagerControl.IsStandalone())
+				if (Dirty)
 				{
-					if (!m_wmimethods.InsertIntSetupData("SessionTO", sessionManagerControl.GetSessionTo()).IsSuccess()) {
-						CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 69, LogLevel.Error, "Insert SessionTO failed", new object[0]);
+					if (!m_wmimethods.InsertIntSetupData("ReconnectTO", sessionManagerControl.GetReconnTo()).IsSuccess()) {
+						CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 61, LogLevel.Error, "Insert ReconnectTO failed", new object[0]);
 						return false;
 					}
 
-					if (!m_wmimethods.InsertIntSetupData("FirstConnectTO", sessionManagerControl.GetFirstConnTo()).IsSuccess()) {
-						CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 76, LogLevel.Error, "Insert FirstConnectTO failed", new object[0]);
-						return false;
+					// In standalone mode only the reconnect timeout is written.
+					if (!sessionManagerControl.IsStandalone())
+					{
+						if (!m_wmimethods.InsertIntSetupData("SessionTO", sessionManagerControl.GetSessionTo()).IsSuccess()) {
+							CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 69, LogLevel.Error, "Insert SessionTO failed", new object[0]);
+							return false;
+						}
+
+						if (!m_wmimethods.InsertIntSetupData("FirstConnectTO", sessionManagerControl.GetFirstConnTo()).IsSuccess()) {
+							CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\SessionManagerPropPage.cpp", 76, LogLevel.Error, "Insert FirstConnectTO failed", new object[0]);
+							return false;
+						}
 					}
 				}
+			}
+			catch (FormatException)
+			{
+				return false;
+			}
+			catch (OverflowException)
+			{
+				return false;
 			}
 
 			return true;
