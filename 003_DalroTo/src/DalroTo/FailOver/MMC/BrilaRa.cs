@@ -333,11 +333,11 @@ namespace DalroTo.FailOver.MMC
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...Begin");
             var item = PrimaryNode.SharedData.GetItem(ClipboardKey);
             var data = item?.GetData();
-            // The shared data is decoded as UTF-16. The leading NUL and backslash characters are
-            // stripped, so "\\\\srv" becomes "srv". An empty result means no remote server is
-            // targeted.
+            // The shared data is decoded as UTF-16. The leading NUL and backslash characters and the
+            // trailing NUL characters are stripped, so "\\\\srv" becomes "srv". An empty result
+            // means no remote server is targeted.
             string server = data != null ? Encoding.Unicode.GetString(data) : string.Empty;
-            server = server.TrimStart('\0', '\\');
+            server = server.TrimStart('\0', '\\').TrimEnd('\0');
             // if no server then it is MMC standalone
             Log.Info("Server name: " + server);
 
