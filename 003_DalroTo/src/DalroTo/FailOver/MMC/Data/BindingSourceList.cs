@@ -188,9 +188,9 @@ namespace DalroTo.FailOver.MMC.Data
                     break;
             }
                 
-            // Add raises no event itself, so AddNew raises ItemAdded here; calling Add directly
-            // leaves bound views unaware.
-            int index = Add(entity);
+            // AddNew appends to the source list directly and raises ItemAdded here.
+            SourceList.Add(entity);
+            int index = SourceList.Count - 1;
             if (ListChanged != null)
             {
                 ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, index));
@@ -307,7 +307,12 @@ namespace DalroTo.FailOver.MMC.Data
             // A value that is not a DataEntity is stored as null; the returned index assumes the
             // item was appended at the end.
             SourceList.Add(value as DataEntity);
-            return SourceList.Count - 1;
+            int index = SourceList.Count - 1;
+            if (ListChanged != null)
+            {
+                ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, index));
+            }
+            return index;
         }
 
         public bool Contains(object value)
