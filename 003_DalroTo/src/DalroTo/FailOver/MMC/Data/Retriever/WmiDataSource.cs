@@ -196,9 +196,10 @@ namespace DalroTo.FailOver.MMC.Data.Retriever
             }
             catch (ManagementException ex)
             {
-                // Only ManagementException is logged; other exceptions propagate after the finally
-                // block.
+                // Only ManagementException is logged; it propagates after the finally block like
+                // any other exception.
                 Log.Err(ex);
+                throw;
             }
             finally
             {
