@@ -169,8 +169,8 @@ namespace DalroTo.FailOver.MMC
 
         /// <summary>
         /// Writes the mode, then replaces every stored group with the list matching that mode.
-        /// Returns false only when no source is given; mode and group failures are logged and still
-        /// return true.
+        /// Returns false when no source is given or the group update fails; mode failures are logged
+        /// and still return true.
         /// </summary>
         public static bool PushData(WmiDataSource wmiSource, DalroTo.MMC.CoreUI.Tools.Tuple<config.EntityDataType, RootDataEntity> dataTuple)
         {
@@ -252,6 +252,10 @@ namespace DalroTo.FailOver.MMC
             catch (Exception ex)
             {
                 Log.Err(ex, "Setting groups via WMI failed", "PushData");
+
+                Log.Trace(MethodBase.GetCurrentMethod().Name + " ...End", "PushData");
+
+                return false;
             }
 
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...End", "PushData");
