@@ -638,9 +638,11 @@ namespace DalroTo.FailOver.MMC.SnapIn.Forms.Editing
         {
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...Begin", "buttonOk_Click");
 
-            // Apply
+            // Apply. OK reports a confirmed edit only when it pushed changes: the caller then waits
+            // for the push to finish, which a dialog without changes never starts.
+            bool changed = _changedData;
             buttonApply_Click(sender, args);
-            DialogResult = DialogResult.Cancel;
+            DialogResult = changed ? DialogResult.OK : DialogResult.Cancel;
 
             Log.Trace(MethodBase.GetCurrentMethod().Name + " ...End", "buttonOk_Click");
         }
