@@ -113,7 +113,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
         }
 
         /// <summary>
-        /// Without an argument the elements given at construction are redisplayed.
+        /// Without an argument the most recently shown elements are redisplayed.
         /// </summary>
         public void RefreshComponent(IQuickWatchElements elements = null)
         {
@@ -123,7 +123,13 @@ namespace DalroTo.MMC.CoreUI.UserControls
                 return;
             }
 
-            this.InitContent(elements ?? elements_);
+            this.elements_ = elements ?? elements_;
+            if (this.waiter_ != null)
+            {
+                this.waiter_.StopWaiting();
+            }
+            this.waiter_ = new TaskWaiter<Future<string>>(UpdateCell, AllTasksCompleted);
+            this.InitContent(this.elements_);
         }
 
         private void InitContent(IQuickWatchElements elems)
@@ -329,7 +335,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
                 // Only odd list columns are values; key clicks raise no event.
                 if (coords.Second % 2 == 1) // second col in each pair
                 {
-                    this.ValueClicked(this, new ValueClickEventArgs(e, coords.First, coords.Second, this.elements_.GetIdentifierFor(coords.First, coords.Second)));
+                    this.ValueClicked(this, new ValueClickEventArgs(e, coords.First, coords.Second, this.elements_.GetIdentifierFor(coords.First, coords.Second / 2)));
                 }
             }
         }
