@@ -225,17 +225,19 @@ namespace VelvaVel.Printing
             jobInfo.Position = 0;
             jobInfo.pDocument = printJobProperties.DocName;
 
-            FreeHGlobal(pJob);
+            nint pJobOld = pJob;
             pJob = AllocHGlobal(SizeOf(jobInfo));
             StructureToPtr(jobInfo, pJob, false);
             if (!SetJob(_printerHandle, jobId, 2, pJob, 0))
             {
                 Log.Error("Failed to set print job owner. Error: 0x{win32Error:X}", GetLastWin32Error());
                 FreeHGlobal(pJob);
+                FreeHGlobal(pJobOld);
                 return false;
             }
 
             FreeHGlobal(pJob);
+            FreeHGlobal(pJobOld);
             Log.Information("Owner of job {jobID} set to: {jobOwner}", jobId, printJobProperties.Owner);
             return true;
         }
