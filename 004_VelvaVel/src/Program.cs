@@ -85,10 +85,10 @@ internal class Program
         try
         {
             // Registers the service with manual start and a dependency on the Windows print
-            // spooler, so the spooler starts first. Note that each sc.exe argument must keep its
-            // "key=value" form.
+            // spooler, so the spooler starts first. Note that sc.exe expects each "key=" option
+            // and its value as separate arguments.
             await Cli.Wrap("sc")
-                     .WithArguments(new[] {"create", ServiceName, "binPath=" + ExecutablePath, "start=demand", "DisplayName=" + GarviNixResources.ServiceDisplayName, "depend=Spooler"})
+                     .WithArguments(new[] {"create", ServiceName, "binPath=", ExecutablePath, "start=", "demand", "DisplayName=", GarviNixResources.ServiceDisplayName, "depend=", "Spooler"})
                      .ExecuteAsync();
 
             await Cli.Wrap("sc")
