@@ -172,30 +172,51 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
         public void RefreshData()
         {
             WMIPrinters printers = new WMIPrinters(m_ServerName);
-            m_InstalledPrinters = printers.GetInstalledPrinters();
+            List<string> installedPrinters = printers.GetInstalledPrinters();
 
-            listView.Tag = true;
-            m_garvinix_config = new VelvaVelConfiguration(m_ServerName);
+            VelvaVelConfiguration garvinixConfig = new VelvaVelConfiguration(m_ServerName);
+            bool configLoaded = false;
             for (int retries = 1; retries < 3; ++retries)
             {
-                if (m_garvinix_config.LoadConfig() == true)
+                if (garvinixConfig.LoadConfig() == true)
                 {
-                    return;
+                    configLoaded = true;
+                    break;
                 }
             }
 
-            MessageBox.Show(Localization.GetInstance().GetResourceString("FAIL_GET_CONFIG"),
-                            Localization.GetInstance().GetResourceString("MESSAGEBOX_Header"),
-                            MessageBoxButtons.OK,
-                            MessageBoxIcon.Error);
-            CDbgLog.GetInstance().Log("CVelvaVelControl.cpp", 383, LogLevel.ERROR, "SetItemList failed");
-
-            listView.Items.Add(new ListViewItem(new string[] { "", Localization.GetInstance().GetResourceString("FAIL_LoadData"), "" }));
-            for (int i = 0; i < listView.Columns.Count; ++i)
+            MethodInvoker applyData = delegate
             {
-                listView.Columns[i].Width = -1;
+                m_InstalledPrinters = installedPrinters;
+                listView.Tag = true;
+                m_garvinix_config = garvinixConfig;
+                if (configLoaded == true)
+                {
+                    return;
+                }
+
+                MessageBox.Show(Localization.GetInstance().GetResourceString("FAIL_GET_CONFIG"),
+                                Localization.GetInstance().GetResourceString("MESSAGEBOX_Header"),
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Error);
+                CDbgLog.GetInstance().Log("CVelvaVelControl.cpp", 383, LogLevel.ERROR, "SetItemList failed");
+
+                listView.Items.Add(new ListViewItem(new string[] { "", Localization.GetInstance().GetResourceString("FAIL_LoadData"), "" }));
+                for (int i = 0; i < listView.Columns.Count; ++i)
+                {
+                    listView.Columns[i].Width = -1;
+                }
+                listView.Tag = false;
+            };
+
+            if (InvokeRequired)
+            {
+                Invoke(applyData);
             }
-            listView.Tag = false;
+            else
+            {
+                applyData();
+            }
         }
 
         public void RefreshDataWithProgress(PropertySheet parentWindow)
