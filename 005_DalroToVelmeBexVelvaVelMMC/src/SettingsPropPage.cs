@@ -92,8 +92,8 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                         operation = HAControlEventArgs.operation.restart_services;
 
 
-                // The new queues and addresses are appended to whatever the configuration already
-                // holds, so the lists are not replaced here.
+                // The new configuration starts with empty lists (LoadDefaults), so the queues and
+                // addresses edited on the page replace the stored ones.
                 if (config.TargetPrinterQueues == null)
                     config.TargetPrinterQueues = new List<String>();
 
