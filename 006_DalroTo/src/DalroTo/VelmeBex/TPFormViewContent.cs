@@ -46,8 +46,8 @@ namespace DalroTo.VelmeBex
 
                 this.Dock = DockStyle.Fill;
 
-                // The handler stays subscribed to the static event and is never removed in
-                // Dispose, so the event keeps a reference to this instance.
+                // The handler stays subscribed to the static event until Dispose removes it,
+                // so the event keeps a reference to this instance until then.
                 InvertEnabledProperty += new InvertEnabledPropertyEventHandler(HandleInvertEnabledProperty);
 
                 DbgLog.GetInstance().Log(DbgLog.LogLevel.Trace, "Leaved TPFormViewContent::CTOR()");
@@ -118,6 +118,8 @@ namespace DalroTo.VelmeBex
                 try
                 {
                     DbgLog.GetInstance().Log(DbgLog.LogLevel.Trace, "Entered TPFormViewContent::~CTOR()");
+
+                    InvertEnabledProperty -= new InvertEnabledPropertyEventHandler(HandleInvertEnabledProperty);
 
                     if (components != null)
                     {
