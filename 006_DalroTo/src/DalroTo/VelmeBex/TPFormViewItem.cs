@@ -308,7 +308,10 @@ namespace DalroTo.VelmeBex
                         // connectTo stays unchanged and fChange stays false.
                         foreach (SearchResult searchRes in searcher.FindAll())
                         {
-                            connectTo = (string)searchRes.GetDirectoryEntry().Properties["dNSHostName"].Value;
+                            string dnsHostName = (string)searchRes.GetDirectoryEntry().Properties["dNSHostName"].Value;
+                            if (dnsHostName == null)
+                                break;
+                            connectTo = dnsHostName;
                             fChange = true;
                             DbgLog.GetInstance().Log(DbgLog.LogLevel.Info, "Translated host name to '{0}': ", connectTo);
 
