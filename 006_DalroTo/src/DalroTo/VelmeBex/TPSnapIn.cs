@@ -351,6 +351,8 @@ namespace DalroTo.VelmeBex
             {
                 _mounted = false;
 
+                SetModified -= HandleSetModified;
+
                 EVTERIARegister.Instance.MountedExtensions.Clear();
                 EVTERIARegister.Instance.RegisteredExtensions.Clear();
             }
