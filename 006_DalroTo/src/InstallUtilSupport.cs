@@ -15,7 +15,7 @@ public class InstallUtilSupport : SnapInInstaller
 	protected override void OnAfterInstall(IDictionary savedState)
 	{
 		DbgLog.GetInstance().Log(DbgLog.LogLevel.Trace, "InstallUtilSupport.cpp", 63, "Entered InstallUtilSupport::OnBeforeInstall()");
-		base.OnBeforeInstall(savedState);
+		base.OnAfterInstall(savedState);
 
 		string inpath; // String holding the absolute path to this DLL.
 		string installPath; // String holding the path to the directory this DLL resides in.
