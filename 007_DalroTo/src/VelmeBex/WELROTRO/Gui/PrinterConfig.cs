@@ -227,7 +227,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
         private void cbNativeShare_CheckedChanged(object sender, EventArgs e)
         {
             // Checking or unchecking with a blank share name fills it from the printer first.
-            if (txtNativeShareName.Text.Trim() == string.Empty)
+            if (nativePrinter != null && txtNativeShareName.Text.Trim() == string.Empty)
                  ForceValidShareName(nativePrinter, txtNativeShareName);
          
             lNativeShareName.Enabled = (sender as CheckBox).Checked;
@@ -242,7 +242,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void cbTPOGShare_CheckedChanged(object sender, EventArgs e)
         {
-            if (txtTPOGShareName.Text.Trim() == string.Empty)
+            if (tpogPrinter != null && txtTPOGShareName.Text.Trim() == string.Empty)
                 ForceValidShareName(tpogPrinter, txtTPOGShareName);
            
             lTPOGShareName.Enabled = (sender as CheckBox).Checked;
@@ -308,7 +308,8 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void PrinterConfig_Load(object sender, EventArgs e)
         {
-            Text += " - " + tpogPrinter.Name;
+            if (tpogPrinter != null)
+                Text += " - " + tpogPrinter.Name;
         }
 
         /// <summary>
@@ -437,7 +438,12 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
             btnCancel.Enabled = true;
 
             // A false result cancels a pending OK, so the dialog stays open for correction.
-            if (e.Result is bool && (bool)e.Result == false)
+            if (e.Error != null)
+            {
+                EnableControls();
+                dialogResult = System.Windows.Forms.DialogResult.None;
+            }
+            else if (e.Result is bool && (bool)e.Result == false)
                 dialogResult = System.Windows.Forms.DialogResult.None;
 
             // After Apply, dialogResult is still None and the form stays open. Setting
