@@ -105,7 +105,7 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
 
         /// <summary>
         /// Rebuilds the list with "---" first. It leaves out printers that have their own VL
-        /// destination, the main printer's destination, names already chosen in any box, and
+        /// destination, the main printer's destination, names already chosen in the other boxes, and
         /// printers whose driver contains "tp output gateway".
         /// </summary>
         private void Refill(ComboBox c)
@@ -115,10 +115,10 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
             c.Items.Add("---");
             List<string> lstSelVals = new List<string>();
             lstSelVals.Add(txtMain.Text);
-            lstSelVals.Add(cbVP1.Text);
-            lstSelVals.Add(cbVP2.Text);
-            lstSelVals.Add(cbVP3.Text);
-            lstSelVals.Add(cbVP4.Text);
+            if (c != cbVP1) lstSelVals.Add(cbVP1.Text);
+            if (c != cbVP2) lstSelVals.Add(cbVP2.Text);
+            if (c != cbVP3) lstSelVals.Add(cbVP3.Text);
+            if (c != cbVP4) lstSelVals.Add(cbVP4.Text);
 
             foreach (Printer p in printerList)
             {
