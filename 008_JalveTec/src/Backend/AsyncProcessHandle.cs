@@ -71,7 +71,7 @@ namespace JalveTec.Backend
             {
                 // Each get returns a new writer over the same stdin stream. The caller must flush
                 // it, and disposing it also closes the process input.
-                return new StreamWriter(this.inner.StandardInput.BaseStream, Encoding.UTF8);
+                return new StreamWriter(this.inner.StandardInput.BaseStream, new UTF8Encoding(false));
             }
         }
 
