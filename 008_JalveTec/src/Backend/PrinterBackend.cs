@@ -112,7 +112,7 @@ namespace JalveTec.Backend
         }
 
         /// <summary>
-        /// Input is written before output is read, and output is fully read before standard error.
+        /// Input is written before output is read, and output and standard error are read together.
         /// The exit code is checked only after both streams are drained.
         /// </summary>
         private async Task<string> CallAutoconnectAsync(string parameters, Func<int, bool> checkReturnCodeFunc, Action<StreamWriter> actionOnInputStreamWriter = null)
@@ -132,8 +132,10 @@ namespace JalveTec.Backend
                 }
                 actionOnInputStreamWriter?.Invoke(processHandle.Input);
 
-                string output = await processHandle.Output.ReadToEndAsync();
-                string errors = await processHandle.Error.ReadToEndAsync();
+                var outputTask = processHandle.Output.ReadToEndAsync();
+                var errorsTask = processHandle.Error.ReadToEndAsync();
+                string output = await outputTask;
+                string errors = await errorsTask;
 
                 try
                 {
