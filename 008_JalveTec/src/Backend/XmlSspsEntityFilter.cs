@@ -21,7 +21,7 @@ namespace JalveTec.Backend
         /// </summary>
         public string Filter(string filter)
         {
-            var logger = LogManager.GetCurrentClassLogger(this.GetType());
+            var logger = LogManager.GetLogger(this.GetType().FullName);
             logger.Log(LogLevel.Debug, filter);
             var match = filterRegex.Match(filter);
             logger.Log(LogLevel.Debug, match.Value);
