@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interactivity;
@@ -12,6 +13,7 @@ namespace JalveTec.Presentation.Behaviors
     /// </summary>
     public class AutoRepositionPopupBehavior : Behavior<Popup>
     {
+        private Window parent;
         /// <summary>
         /// Climbs to the root through visual parents where possible and logical parents otherwise.
         /// VisualTreeHelper.GetParent throws for anything that is not a Visual or Visual3D.
@@ -33,21 +35,64 @@ namespace JalveTec.Presentation.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
+            this.AssociatedObject.Loaded += this.OnPopupLoaded;
+            this.AssociatedObject.Unloaded += this.OnPopupUnloaded;
+            this.AttachToWindow();
+        }
+
+        protected override void OnDetaching()
+        {
+            this.DetachFromWindow();
+            this.AssociatedObject.Loaded -= this.OnPopupLoaded;
+            this.AssociatedObject.Unloaded -= this.OnPopupUnloaded;
+            base.OnDetaching();
+        }
+
+        private void OnPopupLoaded(object sender, RoutedEventArgs e)
+        {
+            this.AttachToWindow();
+        }
+
+        private void OnPopupUnloaded(object sender, RoutedEventArgs e)
+        {
+            this.DetachFromWindow();
+        }
+
+        private void AttachToWindow()
+        {
+            if (this.parent != null)
+            {
+                return;
+            }
 
             // A null PlacementTarget, or a root that is not a Window, falls back to the main
             // window.
-            var parent = GetTopmostParent(this.AssociatedObject.PlacementTarget) as Window ?? Application.Current.MainWindow;
-            if (parent != null)
+            this.parent = GetTopmostParent(this.AssociatedObject.PlacementTarget) as Window ?? Application.Current.MainWindow;
+            if (this.parent != null)
             {
-                parent.LocationChanged += (sender, args) =>
-                {
-                    this.Update();
-                };
-                parent.SizeChanged += (sender, args) =>
-                {
-                    this.Update();
-                };
+                this.parent.LocationChanged += this.OnWindowLocationChanged;
+                this.parent.SizeChanged += this.OnWindowSizeChanged;
             }
+        }
+
+        private void DetachFromWindow()
+        {
+            if (this.parent != null)
+            {
+                this.parent.LocationChanged -= this.OnWindowLocationChanged;
+                this.parent.SizeChanged -= this.OnWindowSizeChanged;
+                this.parent = null;
+            }
+        }
+
+        private void OnWindowLocationChanged(object sender, EventArgs e)
+        {
+            this.Update();
+        }
+
+        private void OnWindowSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            this.Update();
         }
 
         private void Update()
