@@ -72,11 +72,11 @@ public class LostFocusAttachedBehavior
         if (target is not UIElement element) return;
         if (e.NewValue != null && e.OldValue == null)
         {
-            element.SetValue(CommandParameterProperty, e.NewValue);
+            element.SetCurrentValue(CommandParameterProperty, e.NewValue);
         }
         else if (e.NewValue == null && e.OldValue != null)
         {
-            element.SetValue(CommandParameterProperty, e.NewValue);
+            element.SetCurrentValue(CommandParameterProperty, e.NewValue);
         }
     }
 }
