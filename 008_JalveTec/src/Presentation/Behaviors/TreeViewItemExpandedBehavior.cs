@@ -39,9 +39,9 @@ namespace JalveTec.Presentation.Behaviors
                 return;
             }
 
-            // Only the immediate visual parent is checked; if it is not a TreeView, nothing
+            // Only the owning items control is checked; if it is not a TreeView, nothing
             // happens.
-            var tree = VisualTreeHelper.GetParent(item) as TreeView;
+            var tree = ItemsControl.ItemsControlFromItemContainer(item) as TreeView;
             if (tree == null)
             {
                 return;
