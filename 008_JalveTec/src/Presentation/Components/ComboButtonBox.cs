@@ -12,6 +12,8 @@ namespace JalveTec.Presentation.Components
         public static readonly DependencyProperty ActionCommandProperty = DependencyProperty.Register("ActionCommand", typeof(ICommand), typeof(ComboButtonBox), new UIPropertyMetadata(null));
         public static readonly DependencyProperty WatermarkProperty = DependencyProperty.Register("Watermark", typeof(string), typeof(ComboButtonBox), new UIPropertyMetadata(null));
 
+        private bool escapeHandlerAttached;
+
 
         public ComboButtonBox()
         {
@@ -20,7 +22,7 @@ namespace JalveTec.Presentation.Components
             {
                 var tb = Template.FindName("PART_EditableTextBox", this) as TextBox;
                 // A template without the editable text box gets no Escape handling.
-                if (tb == null)
+                if (tb == null || escapeHandlerAttached)
                 {
                     return;
                 }
@@ -28,6 +30,7 @@ namespace JalveTec.Presentation.Components
                 // The handler is attached to the combo box itself. Escape runs ActionCommand with
                 // a null parameter, without checking CanExecute and without marking the key
                 // handled.
+                escapeHandlerAttached = true;
                 PreviewKeyDown += delegate (object o, KeyEventArgs eventArgs)
                 {
                     if (eventArgs.Key == Key.Escape)
