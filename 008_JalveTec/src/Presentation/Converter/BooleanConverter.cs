@@ -16,8 +16,8 @@ namespace JalveTec.Presentation.Converter
         /// <inheritdoc/>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only a bool target is accepted, and object is rejected, unlike VisibilityConverter.
-            if (targetType != typeof(bool))
+            // Only a bool or nullable bool target is accepted, and object is rejected, unlike VisibilityConverter.
+            if (targetType != typeof(bool) && targetType != typeof(bool?))
             {
                 throw new ArgumentException("The type is incompatible.", nameof(targetType));
             }
