@@ -22,8 +22,8 @@ namespace JalveTec.Presentation.Converter
         public object Convert(object value, Type targetType, object parameter,
             CultureInfo culture)
         {
-            // Anything that is not a boxed uint, including null, is treated as 0.
-            var numeric = (value as uint?) ?? 0;
+            // Anything that is not a boxed uint or int, including null, is treated as 0.
+            long numeric = (long?)(value as uint?) ?? (value as int?) ?? 0;
             var placeholder = "{0}";
 
             var actualParameter = (parameter as PluralAwareDenominatorConverterParameter) ?? defaultParameter;
