@@ -35,6 +35,7 @@ namespace JalveTec.Services
 
         public void EnqueueException(Exception exception)
         {
+            bool consumeNow = false;
             lock (lockObject)
             {
                 exceptionsQueue.Enqueue(exception);
@@ -48,46 +49,49 @@ namespace JalveTec.Services
                     }
                     trayService.ShowTrayWithBalloonWarn();
                 }
-                else ConsumeAll();
+                else consumeNow = true;
             }
+            if (consumeNow) ConsumeAll();
         }
 
         /// <summary>
-        /// Also called from EnqueueException with the lock already held, which works because
-        /// Monitor locks are reentrant.
+        /// Also called from EnqueueException after its lock is released. The lock is held only
+        /// while taking each exception, never across the dispatcher call.
         /// </summary>
         public void ConsumeAll()
         {
-            lock (lockObject)
+            while (true)
             {
-                while (exceptionsQueue.Any())
+                Exception currentException;
+                lock (lockObject)
                 {
-                    var currentException = exceptionsQueue.Dequeue();
-                    // Send priority runs ahead of other dispatcher work. Invoke blocks until that
-                    // exception is handled.
-                    Application.Current.Dispatcher.Invoke(() =>
-                    {
-                        var visitedExcTypes = new Dictionary<Type, string>();
-                        try
-                        {
-                            // The manager may hand back a follow-up exception, which is handled in
-                            // turn. A type seen again in the chain, or any exception thrown here,
-                            // is reported through the "direct" policy as a DetailException.
-                            while (exceptionManager.HandleException(currentException, "default",
-                                       out currentException) && currentException != null)
-                            {
-                                if (visitedExcTypes.ContainsKey(currentException.GetType()))
-                                    throw currentException;
-                                visitedExcTypes.Add(currentException.GetType(), null);
-                            }
-                        }
-                        catch (Exception e)
-                        {
-                            var detailException = new DetailException(e.Message);
-                            exceptionManager.HandleException(detailException, "direct", out _);
-                        }
-                    }, DispatcherPriority.Send);
+                    if (!exceptionsQueue.Any()) break;
+                    currentException = exceptionsQueue.Dequeue();
                 }
+                // Send priority runs ahead of other dispatcher work. Invoke blocks until that
+                // exception is handled.
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    var visitedExcTypes = new Dictionary<Type, string>();
+                    try
+                    {
+                        // The manager may hand back a follow-up exception, which is handled in
+                        // turn. A type seen again in the chain, or any exception thrown here,
+                        // is reported through the "direct" policy as a DetailException.
+                        while (exceptionManager.HandleException(currentException, "default",
+                                   out currentException) && currentException != null)
+                        {
+                            if (visitedExcTypes.ContainsKey(currentException.GetType()))
+                                throw currentException;
+                            visitedExcTypes.Add(currentException.GetType(), null);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        var detailException = new DetailException(e.Message);
+                        exceptionManager.HandleException(detailException, "direct", out _);
+                    }
+                }, DispatcherPriority.Send);
             }
         }
 
