@@ -309,6 +309,7 @@ namespace DalroTo.Common.UIComponents
             this.btnCancel.TabIndex = 0;
             this.btnCancel.Text = "Cancel";
             this.btnCancel.UseVisualStyleBackColor = true;
+            this.btnCancel.Click += new System.EventHandler(this.CancelButton_Click);
             // 
             // FormProgress
             // 
