@@ -65,7 +65,7 @@ namespace DalroTo.Common.UIComponents
             // The base paint runs first, so the gradient is drawn over the background and child
             // controls still draw on top of it.
             base.OnPaint(e);
-            if (this.gradientEnabled)
+            if (this.gradientEnabled && ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
             {
                 // Set colors
                 Color colorEnd = SystemColors.ControlDark;
