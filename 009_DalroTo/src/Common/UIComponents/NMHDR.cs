@@ -10,7 +10,13 @@ namespace DalroTo.Common.UIComponents
 	{
 		public IntPtr hwndFrom;
 
-		public uint idFrom;
+		private UIntPtr idFromPtr;
+
+		public uint idFrom
+		{
+			get { return (uint)idFromPtr.ToUInt64(); }
+			set { idFromPtr = (UIntPtr)value; }
+		}
 
 		public uint code;
 	}
