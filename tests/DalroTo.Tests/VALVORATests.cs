@@ -5,6 +5,7 @@ using System.Net;
 using System.ServiceProcess;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DalroTo.Common.UIComponents;
 using DalroTo.VelmeBex.VALVORA;
 using Microsoft.ManagementConsole;
@@ -101,6 +102,15 @@ namespace DalroTo.Tests
 		[Fact]
 		public void SendConfigurationWritesThePickedComputers()
 		{
+			// Print Servers and a second group hold each other: each group is walked once.
+			var file = System.IO.Path.Combine(Folder, "machines", "directory.xml");
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+			var directory = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed", "directory.xml"));
+			var group = directory.Root.Elements("object").Single(o => (string)o.Attribute("name") == "Print Servers");
+			group.Add(new XElement("member", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"));
+			directory.Root.Add(new XElement("object", new XAttribute("dn", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"), new XAttribute("class", "group"),
+				new XAttribute("name", "All Servers"), new XElement("member", (string)group.Attribute("dn"))));
+			directory.Save(file);
 			Isolated.Run(() =>
 			{
 				using (var engine = StartConsole())

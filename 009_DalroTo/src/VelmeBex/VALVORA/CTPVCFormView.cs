@@ -288,8 +288,9 @@ namespace DalroTo.VelmeBex.VALVORA
                         // is added twice and is configured twice.
                         ChildrenList.Add(item.Name);
 					}
-					else if(schema.CompareTo("group") == 0)
+					else if(schema.CompareTo("group") == 0 && !m_visitedGroups.Contains(strEntryPath))
 					{
+						m_visitedGroups.Add(strEntryPath);
 						System.Collections.IEnumerator members =
 							rootEntry.Properties["member"].GetEnumerator();
 
@@ -299,7 +300,7 @@ namespace DalroTo.VelmeBex.VALVORA
 							{
 								// Each member DN is resolved under the same provider and server
 								// prefix as the picked item. Nested groups recurse here, and a
-								// group that contains itself would recurse without end.
+								// group already walked in this run is skipped.
 								AddChildren(strAdRoot, strAdRoot + members.Current.ToString(), ChildrenList);
 							}
 							// The cancel check runs before the next member is read. A cancel
@@ -317,6 +318,7 @@ namespace DalroTo.VelmeBex.VALVORA
 			object sender, DoWorkEventArgs e)
 		{
 			m_failedServer = "";
+			m_visitedGroups.Clear();
 
 			//build list of computer from groups
 			List<string> items = new List<string>();
@@ -384,7 +386,7 @@ namespace DalroTo.VelmeBex.VALVORA
                 CDbgLog.GetInstance().Log("TPVCFormView.cpp", 372, LogLevel.Info, "Send Config was canceled", empty);
 				m_wasCanceled = true;
 			}
-			else if (e.Result == null)
+			else if (e.Error != null || e.Result == null)
 			{
 				object[] empty = {};
                 CDbgLog.GetInstance().Log("TPVCFormView.cpp", 377, LogLevel.Info, "Send Config failed", empty);
@@ -423,6 +425,7 @@ namespace DalroTo.VelmeBex.VALVORA
 		private bool m_wasCanceled;
 		private bool m_hasFailed;
 		private string m_failedServer;
+		private List<string> m_visitedGroups = new List<string>();
 		private BackgroundWorker m_brWorker;
 		private FormProgress m_Progress;
 		private Control m_TPVCControl;
