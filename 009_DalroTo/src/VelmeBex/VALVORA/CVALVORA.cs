@@ -69,9 +69,9 @@ namespace DalroTo.VelmeBex.VALVORA
 			if ( pos >= 0 )
 				retServer = serverName.Substring(0, pos);
 
-			// "localhost" is swapped for the real computer name so the node shows a concrete
-			// machine.
-			if (String.Compare(retServer, "localhost", true) == 0)
+			// An empty name or "localhost" is swapped for the real computer name so the node shows
+			// a concrete machine.
+			if (String.IsNullOrEmpty(retServer) || String.Compare(retServer, "localhost", true) == 0)
 			{
 				retServer = SystemInformation.ComputerName.ToString();
 			}
