@@ -25,6 +25,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
 
         private bool m_wasCanceled;
         private string m_failedServer;
+        private List<string> m_visitedGroups = new List<string>();
         private BackgroundWorker m_brWorker;
         private FormProgress m_Progress;
         private Control m_VelvaVelControl;
@@ -249,9 +250,8 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
 
         /// <summary>
         /// Walks a directory entry recursively: computers add their short name to ChildrenList,
-        /// groups recurse into each "member" value, and any other class is ignored. Nested groups
-        /// are expanded with no check for cycles or duplicates, so a computer reached through two
-        /// groups is listed twice.
+        /// groups recurse into each "member" value, and any other class is ignored. A group already
+        /// walked in this run is skipped; a computer reached through two groups is listed twice.
         /// </summary>
         private void AddChildren(string strAdRoot, string strEntryPath, List<string> ChildrenList)
         {
@@ -287,8 +287,9 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
 
                         ChildrenList.Add(item.Name);
                     }
-                    else if (schemaName.CompareTo("group") == 0)
+                    else if (schemaName.CompareTo("group") == 0 && !m_visitedGroups.Contains(strEntryPath))
                     {
+                        m_visitedGroups.Add(strEntryPath);
                         var iter = entry.Properties["member"].GetEnumerator();
                         if (iter.MoveNext())
                         {
@@ -310,6 +311,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
         private void OnBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             m_failedServer = "";
+            m_visitedGroups.Clear();
 
             ObjectPicker.ADItem[] sel_objects =
                 (ObjectPicker.ADItem[])e.Argument;
