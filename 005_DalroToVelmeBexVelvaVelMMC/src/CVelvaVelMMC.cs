@@ -70,8 +70,9 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             if (idx >= 0)
                 strServer = str.Substring(0, idx);
 
-            // "localhost" is not supported
-            if (0 == string.Compare(strServer, "localhost", true))
+            // An empty name (the local computer) and "localhost" are not supported by the service
+            // lookup, so both become the computer's name.
+            if (string.IsNullOrEmpty(strServer) || 0 == string.Compare(strServer, "localhost", true))
                 strServer = System.Windows.Forms.SystemInformation.ComputerName;
 
             return strServer;
