@@ -941,6 +941,11 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
                 logger.Trace("View: BackgroundWorker was canceled.");
                 wasCanceled = true;
             }
+            else if (e.Error != null)
+            {
+                // Result would throw again here, and the progress dialog below would never close.
+                logger.Error("View: BackgroundWorker failed: " + e.Error.Message);
+            }
             else
             {
                 // Any result that is not fully Ok with OS code 0 is kept in lastError for the UI
