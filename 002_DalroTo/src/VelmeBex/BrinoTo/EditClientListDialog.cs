@@ -501,7 +501,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 
                     foreach (DataGridViewRow row in dgvMain.SelectedRows)
                     {
-                        // #22309: SelectedRows.Index might be greater than count in croped data sources
+                        // SelectedRows.Index might be greater than count in cropped data sources
                         if (row.Index < m_source.Count)
                         {
                             BindingSourceClient client = (BindingSourceClient)m_source[row.Index];
@@ -512,7 +512,6 @@ namespace Dalroto.VelmeBex.BrinoTo
             }
             catch (Exception)
             {
-                //#14335
             }
             // The change is marked even if no row was removed.
             m_dirty = true;
@@ -537,7 +536,7 @@ namespace Dalroto.VelmeBex.BrinoTo
             if (!serv.IsRunning() && !serv.Start())
             {
                 try
-                {   // #9499
+                {
                     m_main.ViewContent(oNewContent);
                 }
                 catch (TargetHostNotAccessibleException)
