@@ -244,21 +244,21 @@ namespace VelvaVel.Printing
 
         private static readonly Dictionary<int, string> JobStatusDict = new()
         {
-            { 0x00002000, GarviNixResources.JOB_STATUS_RETAINED },      // e.g.: This job was retained by the printer due to print settings, error, or job progress rule
-            { 0x00001000, GarviNixResources.JOB_STATUS_COMPLETE },
-            { 0x00000800, GarviNixResources.JOB_STATUS_RESTART },       // e.g.: The user restarted the job
-            { 0x00000400, GarviNixResources.JOB_STATUS_USER_INTERVENTION }, // e.g.: User intervention required
-            { 0x00000200, GarviNixResources.JOB_STATUS_BLOCKED_DEVQ },  // e.g.: Print job is blocked
-            { 0x00000100, GarviNixResources.JOB_STATUS_DELETED },
-            { 0x00000080, GarviNixResources.JOB_STATUS_PRINTED },
-            { 0x00000040, GarviNixResources.JOB_STATUS_PAPEROUT },
-            { 0x00000020, GarviNixResources.JOB_STATUS_OFFLINE },
-            { 0x00000010, GarviNixResources.JOB_STATUS_PRINTING },
-            { 0x00000008, GarviNixResources.JOB_STATUS_SPOOLING },
-            { 0x00000004, GarviNixResources.JOB_STATUS_DELETING },
-            { 0x00000002, GarviNixResources.JOB_STATUS_ERROR },
-            { 0x00000001, GarviNixResources.JOB_STATUS_PAUSED },
-            { 0x00000000, GarviNixResources.JOB_STATUS_NONE },
+            { NativePrintingAPIs.JOB_STATUS_RETAINED, GarviNixResources.JOB_STATUS_RETAINED },      // e.g.: This job was retained by the printer due to print settings, error, or job progress rule
+            { NativePrintingAPIs.JOB_STATUS_COMPLETE, GarviNixResources.JOB_STATUS_COMPLETE },
+            { NativePrintingAPIs.JOB_STATUS_RESTART, GarviNixResources.JOB_STATUS_RESTART },       // e.g.: The user restarted the job
+            { NativePrintingAPIs.JOB_STATUS_USER_INTERVENTION, GarviNixResources.JOB_STATUS_USER_INTERVENTION }, // e.g.: User intervention required
+            { NativePrintingAPIs.JOB_STATUS_BLOCKED_DEVQ, GarviNixResources.JOB_STATUS_BLOCKED_DEVQ },  // e.g.: Print job is blocked
+            { NativePrintingAPIs.JOB_STATUS_DELETED, GarviNixResources.JOB_STATUS_DELETED },
+            { NativePrintingAPIs.JOB_STATUS_PRINTED, GarviNixResources.JOB_STATUS_PRINTED },
+            { NativePrintingAPIs.JOB_STATUS_PAPEROUT, GarviNixResources.JOB_STATUS_PAPEROUT },
+            { NativePrintingAPIs.JOB_STATUS_OFFLINE, GarviNixResources.JOB_STATUS_OFFLINE },
+            { NativePrintingAPIs.JOB_STATUS_PRINTING, GarviNixResources.JOB_STATUS_PRINTING },
+            { NativePrintingAPIs.JOB_STATUS_SPOOLING, GarviNixResources.JOB_STATUS_SPOOLING },
+            { NativePrintingAPIs.JOB_STATUS_DELETING, GarviNixResources.JOB_STATUS_DELETING },
+            { NativePrintingAPIs.JOB_STATUS_ERROR, GarviNixResources.JOB_STATUS_ERROR },
+            { NativePrintingAPIs.JOB_STATUS_PAUSED, GarviNixResources.JOB_STATUS_PAUSED },
+            { NativePrintingAPIs.JOB_STATUS_NONE, GarviNixResources.JOB_STATUS_NONE },
         };
 
         #region Printing libary stuff - 'managed' wrappers - service entry functions
