@@ -38,8 +38,8 @@ namespace Dalroto.VelmeBex.BrinoTo
             this.m_path.ClassName = "ActiveSessions";
             this.m_class = new ManagementClass(this.m_path);
             ManagementBaseObject methodParameters = this.m_class.GetMethodParameters("CreateSession");
-            methodParameters["TPUID"] = Convert.ToUInt32(TPUID);
-            methodParameters["AuthKey"] = Convert.ToUInt32(AuthKey);
+            methodParameters["TPUID"] = TPUID;
+            methodParameters["AuthKey"] = AuthKey;
             try
             {
                 this.m_class.InvokeMethod("CreateSession", methodParameters, null);

@@ -151,7 +151,7 @@ namespace DalroTo.VelmeBex.WELROTRO
 					icon.Save(stream);
 					stream.Close();
 
-					remoteObject.RegisterExtension(DalroTo.Common.Localization.LocalizedResources.GetString("MMCModulBasic"), (int)0, snapinfo.Guid.ToString(), (UInt64)2, stream.GetBuffer());
+					remoteObject.RegisterExtension(DalroTo.Common.Localization.LocalizedResources.GetString("MMCModulBasic"), 0, snapinfo.Guid.ToString(), 2, stream.GetBuffer());
 				}
 				else
 				{

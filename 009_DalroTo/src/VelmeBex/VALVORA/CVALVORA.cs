@@ -73,7 +73,7 @@ namespace DalroTo.VelmeBex.VALVORA
 			// a concrete machine.
 			if (String.IsNullOrEmpty(retServer) || String.Compare(retServer, "localhost", true) == 0)
 			{
-				retServer = SystemInformation.ComputerName.ToString();
+				retServer = SystemInformation.ComputerName;
 			}
 
 			return retServer;
