@@ -219,14 +219,14 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             {
                 // A zero handle means the manager on the remote host could not be opened. This is
                 // turned into an exception so the single catch below reports it.
-                IntPtr hSCM = Module1.open_sc_manager_imported(server_name, null, sc_manager_connect_flag | sc_manager_create_service_flag);
+                IntPtr hSCM = Advapi32.open_sc_manager_imported(server_name, null, sc_manager_connect_flag | sc_manager_create_service_flag);
                 IntPtr svc_mgr = hSCM;
                 if (svc_mgr == IntPtr.Zero)
                 {
                     throw new ExternalException("Failed to open Service Manager");
                 }
 
-                IntPtr hSvc = Module1.open_service_imported(svc_mgr, service_name, service_query_config_flag | service_change_config_flag);
+                IntPtr hSvc = Advapi32.open_service_imported(svc_mgr, service_name, service_query_config_flag | service_change_config_flag);
                 IntPtr svc_id = hSvc;
                 if (svc_id == IntPtr.Zero)
                 {
@@ -235,7 +235,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
 
                 // ServiceStartMode values are cast straight to the native start-type code. For
                 // example, Automatic is 2 and Manual is 3.
-                bool is_changed = Module1.change_service_config_imported(svc_id, service_no_change_flag, (uint)new_start_mode, service_no_change_flag, null, null, IntPtr.Zero, null, null, null, null);
+                bool is_changed = Advapi32.change_service_config_imported(svc_id, service_no_change_flag, (uint)new_start_mode, service_no_change_flag, null, null, IntPtr.Zero, null, null, null, null);
                 if (is_changed == false)
                 {
                     throw new ExternalException("Failed to change service startup mode");

@@ -7,7 +7,7 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
     /// The service control manager calls of advapi32 that service_control uses to change a
     /// service's start mode.
     /// </summary>
-    internal static class Module1
+    internal static class Advapi32
     {
         [DllImport("advapi32.dll", EntryPoint = "OpenSCManagerW", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern IntPtr open_sc_manager_imported(string machine_name, string database_name, uint desired_access);
