@@ -17,38 +17,38 @@ namespace DalroTo.VelmeBex
 
 		protected override void OnInitialize( AsyncStatus status )
 		{
-			object[] test = new object[0];
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 45, "Entered TPFormView::OnInitialize()", test );
+			object[] logArgs = new object[0];
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 45, "Entered TPFormView::OnInitialize()", logArgs );
 			status.Title = LocalizedResources.GetString( "TPFORMVIEW_ONINIT_STATUS" );
 			EVTERIARegister.NewExtensionRegistered += new EventHandler( AddRegisteredItems );
 			status.Complete( string.Empty, true );
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 53, "Leaved TPFormView::OnInitialize()", test );
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 53, "Leaved TPFormView::OnInitialize()", logArgs );
 		}
 
 		protected override void OnShow( )
 		{
-			object[] test = new object[0];
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 61, "Entered TPFormView::OnShow()", test );
+			object[] logArgs = new object[0];
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 61, "Entered TPFormView::OnShow()", logArgs );
 			// Raising the register event on show rebuilds the list even when no new add-on has
 			// registered since the view was set up.
 			EVTERIARegister.Instance.TriggerNewExtensionRegistered( );
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 66, "Leaved TPFormView::OnShow()", test );
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 66, "Leaved TPFormView::OnShow()", logArgs );
 		}
 
 		protected override void OnShutdown( SyncStatus status )
 		{
-			object[] test = new object[0];
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 74, "Entered TPFormView::OnShutdown()", test );
+			object[] logArgs = new object[0];
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 74, "Entered TPFormView::OnShutdown()", logArgs );
 			// Removing the handler stops the register from calling back into this view after
 			// shutdown.
 			EVTERIARegister.NewExtensionRegistered -= new EventHandler( AddRegisteredItems );
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 79, "Leaved TPFormView::OnShutdown()", test );
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 79, "Leaved TPFormView::OnShutdown()", logArgs );
 		}
 
 		private void AddRegisteredItems( object sender, EventArgs e )
 		{
-			object[] test = new object[0];
-			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 87, "Entered TPFormView::AddRegisteredItems()", test );
+			object[] logArgs = new object[0];
+			DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 87, "Entered TPFormView::AddRegisteredItems()", logArgs );
 			if( Control != null )
 			{
 				// The register event can fire from a thread other than the one that created the
@@ -70,8 +70,8 @@ namespace DalroTo.VelmeBex
 					int count = 0;
 					foreach( KeyValuePair<string, Extension> pair in EVTERIARegister.Instance.RegisteredExtensions )
 					{
-						test = new object[0];
-						DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 115, "Add Registered Extension with name: " + pair.Value._displayName, test );
+						logArgs = new object[0];
+						DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 115, "Add Registered Extension with name: " + pair.Value._displayName, logArgs );
 						try
 						{
 							tpFormViewItem = new TPFormViewItem( SnapIn.Console );
@@ -112,8 +112,8 @@ namespace DalroTo.VelmeBex
 						}
 						catch( Exception exp )
 						{
-							test = new object[0];
-							DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Error, "TPFormView.cpp", 162, "Exception in TPFormView::OnInitialize(). Exception: " + exp.ToString( ), test );
+							logArgs = new object[0];
+							DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Error, "TPFormView.cpp", 162, "Exception in TPFormView::OnInitialize(). Exception: " + exp.ToString( ), logArgs );
 						}
 
 						// add item to panel
@@ -123,8 +123,8 @@ namespace DalroTo.VelmeBex
 					// Saved add-ons are mounted only on the first refresh after load; clearing the
 					// list stops later refreshes from calling AddChildNode for them again.
 					tpSnapIn._persistedExtensions.Clear( );
-					test = new object[0];
-					DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 178, "Leaved TPFormView::AddRegisteredItems()", test );
+					logArgs = new object[0];
+					DbgLog.GetInstance( ).Log( DbgLog.LogLevel.Trace, "TPFormView.cpp", 178, "Leaved TPFormView::AddRegisteredItems()", logArgs );
 				}
 			}
 		}
