@@ -169,7 +169,13 @@ namespace DalroTo.Tests
 					if (!asked)
 						Dialogs.Close(question, DialogResult.Cancel);
 					Assert.True(asked);
-					Dialogs.ClickThroughX(Controls.All<Button>(question).Single(b => b.Text == "Yes"));
+					// A press that Mono's X11 driver drops under load is sent once more.
+					var yes = Controls.All<Button>(question).Single(b => b.Text == "Yes");
+					Dialogs.ClickThroughX(yes);
+					for (var end = DateTime.UtcNow.AddSeconds(5); question.Visible && DateTime.UtcNow < end; )
+						System.Threading.Thread.Sleep(50);
+					if (question.Visible)
+						Dialogs.ClickThroughX(yes);
 					ConsoleExtensions.WaitUntil(() => !question.Visible);
 					var done = Dialogs.WaitMessageBox();
 					Assert.Equal("The configuration was sent successfully.", Dialogs.MessageText(done));
