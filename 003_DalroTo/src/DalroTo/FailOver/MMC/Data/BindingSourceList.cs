@@ -188,13 +188,8 @@ namespace DalroTo.FailOver.MMC.Data
                     break;
             }
                 
-            // AddNew appends to the source list directly and raises ItemAdded here.
-            SourceList.Add(entity);
-            int index = SourceList.Count - 1;
-            if (ListChanged != null)
-            {
-                ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, index));
-            }
+            // Add raises ItemAdded.
+            Add(entity);
 
             return entity;
         }
