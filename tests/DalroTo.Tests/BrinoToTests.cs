@@ -172,15 +172,25 @@ namespace DalroTo.Tests
 					var list = (TPConnectListView)engine.SelectView(1);
 					Assert.Equal(new[] { "1001", "1002" }, list.ResultNodes.ToArray().Select(n => n.DisplayName).ToArray());
 					var create = Task.Run(() => engine.Trigger((Microsoft.ManagementConsole.Action)engine.ViewActions.First(a => (a as Microsoft.ManagementConsole.Action)?.ImageIndex == 1)));
-					Dialogs.On(Dialogs.Wait(f => f.Text == "New TPUID"), sheet =>
+					var sheet = Dialogs.Wait(f => f.Text == "New TPUID");
+					var boxes = Controls.All<TextBox>(sheet).ToArray();
+					// An empty key is refused with a message, and the sheet stays open.
+					sheet.BeginInvoke((MethodInvoker)(() =>
 					{
-						var boxes = Controls.All<TextBox>(sheet).ToArray();
 						boxes.Single(b => b.Name == "TPUID_EDIT").Text = "4002";
-						boxes.Single(b => b.Name == "AUTHKEY_EDIT").Text = "99";
 						Controls.Press(sheet, "OK");
+					}));
+					var refused = Dialogs.WaitMessageBox();
+					Assert.Equal("TPUID and AuthKey must be numbers from 0 to 4294967295!", Dialogs.MessageText(refused));
+					Dialogs.Close(refused, DialogResult.OK);
+					// A key above Int32's range is a valid unsigned key.
+					Dialogs.On(sheet, f =>
+					{
+						boxes.Single(b => b.Name == "AUTHKEY_EDIT").Text = "3000000000";
+						Controls.Press(f, "OK");
 					});
 					create.Wait();
-					Assert.Contains(4002u, Sessions(".").Select(s => Convert.ToUInt32(s["TPUID"])));
+					Assert.Equal(3000000000u, Convert.ToUInt32(Sessions(".").Single(s => Convert.ToUInt32(s["TPUID"]) == 4002)["AuthKey"]));
 					Assert.Contains("4002", list.ResultNodes.ToArray().Select(n => n.DisplayName));
 				}
 			});

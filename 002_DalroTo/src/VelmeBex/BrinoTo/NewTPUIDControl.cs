@@ -72,6 +72,16 @@ namespace Dalroto.VelmeBex.BrinoTo
         [return: MarshalAs(UnmanagedType.U1)]
         public bool UpdateData(ResultNode userNode)
         {
+            // Both boxes must hold a number that fits uint. Pasted text or an empty box is
+            // refused with a message, and the sheet stays open with the page still dirty.
+            uint tpuid, authKey;
+            if (!UInt32.TryParse(this.TPUID_EDIT.Text, out tpuid) || !UInt32.TryParse(this.AUTHKEY_EDIT.Text, out authKey))
+            {
+                MessageBox.Show("TPUID and AuthKey must be numbers from 0 to 4294967295!", "TPConnect Setup",
+                    MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
+            }
+
             // The flag is cleared before the write. After a failed write the page stays clean
             // until the user types again.
             this.newTPUIDPropPage.Dirty = false;
@@ -79,11 +89,7 @@ namespace Dalroto.VelmeBex.BrinoTo
 
             if (!this.m_bCreateNew)
             {
-                // Both boxes must hold digit text that parses, or Convert throws. The key must
-                // also fit Int32 before it is reinterpreted as uint. For example, "4294967295"
-                // overflows Int32 even though it fits uint.
-                if (!wmimethods.EditInstance(Convert.ToUInt32(this.TPUID_EDIT.Text),
-                      (uint)Convert.ToInt32(this.AUTHKEY_EDIT.Text)).IsSuccess())
+                if (!wmimethods.EditInstance(tpuid, authKey).IsSuccess())
                 {
                     CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\NewTPUIDControl.cpp", 79, LogLevel.Warning, "UpdateData edit failed", new object[0]);
                     return false;
@@ -128,10 +134,8 @@ namespace Dalroto.VelmeBex.BrinoTo
                     }
                 }
 
-                // Same parsing rules as the edit branch. A create rejected by the store leaves the
-                // list unchanged.
-                if (!wmimethods.CreateInstance(Convert.ToUInt32(this.TPUID_EDIT.Text),
-                (uint)Convert.ToInt32(this.AUTHKEY_EDIT.Text)).IsSuccess())
+                // A create rejected by the store leaves the list unchanged.
+                if (!wmimethods.CreateInstance(tpuid, authKey).IsSuccess())
                 {
                     CDbgLog.GetInstance().Log("W:\\ws\\BrinoTo_20230223_154536_CET\\BrinoTo\\NewTPUIDControl.cpp", 107, LogLevel.Warning, "UpdateData new failed", new object[0]);
                     return false;
