@@ -390,12 +390,12 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                                                                all_servers[i]),
                                                  Localization.GetInstance().GetResourceString("MESSAGEBOX_Header"),
                                                  MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error)), null);
-                    // Cancel stops the whole push: this host's settings are still applied to
-                    // config_data but not stored, and the loop goes on to the remaining hosts
-                    // without storing them either, because e.Cancel stays set.
+                    // Cancel stops the whole push: this host is not stored, and the remaining
+                    // hosts are neither loaded nor stored.
                     if (result == DialogResult.Cancel)
                     {
                         e.Cancel = true;
+                        break;
                     }
                     else
                     {
@@ -421,11 +421,11 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                 config_data.HttpHealthSvcPort = want_hsh_port;
 
                 // The queue list may be absent from a loaded configuration, so it is created
-                // before being replaced by the control's list.
+                // before being replaced by the control's list, which is null when no queue is set.
                 if (config_data.TargetPrinterQueues == null)
                     config_data.TargetPrinterQueues = new List<string>();
                 config_data.TargetPrinterQueues.Clear();
-                config_data.TargetPrinterQueues.AddRange(((CVelvaVelControl)m_VelvaVelControl).GetAllowedQueueNames());
+                config_data.TargetPrinterQueues.AddRange(((CVelvaVelControl)m_VelvaVelControl).GetAllowedQueueNames() ?? new string[0]);
                 config_data.AllowedIpAddresses.Clear();
                 config_data.AllowedIpAddresses.AddRange(((CVelvaVelControl)m_VelvaVelControl).GetAllowedIps());
                 //Always set this
@@ -488,10 +488,11 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
                 }
 
                 // Cancellation only takes effect between hosts; the host currently being processed
-                // is always finished first.
+                // is always finished first, and the remaining hosts are left alone.
                 if (m_brWorker.CancellationPending)
                 {
                     e.Cancel = true;
+                    break;
                 }
             }
         }
@@ -502,6 +503,13 @@ namespace DalroTo.VelmeBex.VelvaVelMMC
             {
                 CDbgLog.GetInstance().Log("VelvaVelFormView.cpp", 456, LogLevel.Info, "Send Config was canceled");
                 m_wasCanceled = true;
+            }
+            else if (e.Error != null)
+            {
+                // The worker stopped at an exception, such as a host whose services can't be
+                // reached: its text joins the failures that SendConfig reports.
+                CDbgLog.GetInstance().Log("VelvaVelFormView.cpp", 461, LogLevel.Error, "Send Config failed: " + e.Error.Message);
+                m_failedServer += e.Error.Message + "\n";
             }
             else
             {

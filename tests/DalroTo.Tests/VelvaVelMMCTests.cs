@@ -3,6 +3,7 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DalroTo.Common.UIComponents;
 using DalroTo.VelmeBex.VelvaVelMMC;
 using Microsoft.ManagementConsole;
@@ -187,6 +188,31 @@ namespace DalroTo.Tests
 					Assert.Equal(VelvaVelConfiguration.backend_ha_modes.enabled, target.BackendHAMode);
 					Assert.Equal(new[] { "10.0.0.5" }, target.AllowedIpAddresses);
 					Assert.Equal(ServiceControllerStatus.Running, new ServiceController("VelvaVel", "PRINTSRV2").Status);
+				}
+			});
+		}
+
+		[Fact]
+		public void SendingTheDefaultsReportsAComputerWhoseServicesCantBeReached()
+		{
+			// PRINTSRV3 is in the directory, but its services can't be reached.
+			var file = System.IO.Path.Combine(Folder, "machines", "directory.xml");
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+			var directory = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed", "directory.xml"));
+			directory.Root.Add(new XElement("object", new XAttribute("dn", "CN=PRINTSRV3,OU=Servers,DC=dalroto,DC=local"), new XAttribute("class", "computer"), new XAttribute("name", "PRINTSRV3")));
+			directory.Save(file);
+			Isolated.Run(() =>
+			{
+				using (var engine = StartConsole())
+				{
+					View(engine);
+					DalroTo.StandIn.ObjectPicker.Choose("PRINTSRV3");
+					var send = Task.Run(() => engine.Trigger(Action(engine, 1)));
+					var failed = Dialogs.WaitMessageBox();
+					Assert.StartsWith("The configuration could not be sent to these computers:", Dialogs.MessageText(failed));
+					Assert.Contains("'PRINTSRV3'", Dialogs.MessageText(failed));
+					Dialogs.Close(failed, DialogResult.OK);
+					send.Wait();
 				}
 			});
 		}
