@@ -8,6 +8,7 @@ using JalveTec.Backend.Exceptions;
 using JalveTec.Backend.Mock;
 using JalveTec.Infrastructure.Commands;
 using JalveTec.Infrastructure.ExceptionManagement;
+using JalveTec.Infrastructure.ExceptionManagement.Handlers;
 using JalveTec.Manager.Tasks;
 using JalveTec.Model;
 using JalveTec.Presentation.Converter.Helpers;
@@ -74,15 +75,17 @@ namespace DalroTo.Tests
 		}
 
 		[Fact]
-		public void ReloadFetchesAsIsAndRemapConnectsTheSelection()
+		public void ReloadAndRemapConnectTheSelection()
 		{
 			var state = Path.Combine(Folder, "tpautoconnect.xml");
 			Run(new FetchTaskCreator(Tpac(), Adapter));
-			var document = XDocument.Load(state);
-			document.Root.Elements("Printer").First().SetElementValue("IsExisting", "0");
-			document.Save(state);
-			Assert.Equal("Accounting:s- Reception:-- Warehouse Labels:--", States(Run(new RefreshAndFetchTaskCreator(Tpac(), Adapter))));
-			Assert.Equal("Accounting:se Reception:-- Warehouse Labels:--", States(Run(new RemapTaskCreator(Tpac(), Adapter))));
+			foreach (var task in new TaskCreatorBase[] { new RefreshAndFetchTaskCreator(Tpac(), Adapter), new RemapTaskCreator(Tpac(), Adapter) })
+			{
+				var document = XDocument.Load(state);
+				document.Root.Elements("Printer").First().SetElementValue("IsExisting", "0");
+				document.Save(state);
+				Assert.Equal("Accounting:se Reception:-- Warehouse Labels:--", States(Run(task)));
+			}
 		}
 
 		[Fact]
@@ -169,6 +172,26 @@ namespace DalroTo.Tests
 		}
 
 		[Fact]
+		public void AnEventSourceThatCantBeRegisteredLeavesTheHandlingToTheDialog()
+		{
+			// Mono's file event log under a file (the tests' assembly) can't register a source, as
+			// a user without administrative rights can't; the source is looked up once per domain.
+			Isolated.Run(() =>
+			{
+				Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(typeof(JalveTecTests).Assembly.Location, "log"));
+				try
+				{
+					var detail = new DetailException("Printer list failed.");
+					Assert.Same(detail, new ELogHandler(null).HandleException(detail, Guid.NewGuid()));
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+				}
+			});
+		}
+
+		[Fact]
 		public void TheChosenLanguageGivesItsTranslations()
 		{
 			var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
@@ -242,6 +265,8 @@ namespace DalroTo.Tests
 		{
 			var failed = new PrinterModel { TargetPrinterName = "P", IsFailed = true };
 			Assert.Equal(failed, failed.Clone());
+			// Equal models hash alike: an empty group list counts as none.
+			Assert.Contains(new PrinterModel { TargetPrinterName = "P", IsFailed = true, GroupList = new List<GroupItem>() }, new HashSet<PrinterModel> { failed });
 
 			var collection = new RangedObservableCollection<string> { "old" };
 			RangeChange<string> change = null;

@@ -129,5 +129,14 @@ namespace JalveTec.Model
             // Both lists are non-empty here. Items are compared in order with GroupItem.Equals.
             return GroupList?.SequenceEqual(other.GroupList) ?? true;
         }
+
+        /// <summary>
+        /// Built from the printer names, which Equals compares too, so models that Equals finds
+        /// equal hash alike whatever their group lists and copy sources.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return (SessionPrinterName, TargetPrinterName).GetHashCode();
+        }
     }
 }

@@ -12,11 +12,12 @@ namespace JalveTec.Manager.Tasks
         }
 
         /// <summary>
-        /// Behaves exactly like FetchTaskCreator; the printers argument plays no part in the
-        /// result.
+        /// Refreshes the backend (maps the selection again without first disconnecting every
+        /// printer) before fetching; the printers argument plays no part in the result.
         /// </summary>
         public override async Task<ICollection<PrinterModel>> CreateTask(ICollection<PrinterModel> printers)
         {
+            await backend.RemapUpdated();
             return await base.CreateTask(printers);
         }
     }

@@ -38,15 +38,16 @@ namespace JalveTec.Infrastructure.ExceptionManagement.Handlers
 
         public Exception HandleException(Exception exception, Guid handlingInstanceId)
         {
-            string eventSource = lazyEventSrc.Value;
             EventInstance reference = ExceptionToCatUIdx(exception);
 
             // An empty array is written as the event's binary data.
             var lastEvent = Enumerable.Empty<byte>().ToArray();
-            // Write failures are swallowed so that logging never replaces the exception being
-            // handled.
+            // Write failures, and a source that can't be looked up or registered (a user without
+            // administrative rights), are swallowed so that logging never replaces the exception
+            // being handled.
             try
             {
+                string eventSource = lazyEventSrc.Value;
                 if (exception is DetailException detailException)
                 {
                     // DetailException fields become the event's replacement strings in this order:
