@@ -152,6 +152,31 @@ namespace DalroTo.Tests
 		}
 
 		[Fact]
+		public void AShutdownDuringARefreshCancelsIt()
+		{
+			Isolated.Run(() =>
+			{
+				using (var engine = StartConsole())
+				{
+					var view = Show(engine);
+					Task refresh;
+					// While the stand-ins' state is held, the load waits and the refresh's progress
+					// dialog stays open: the console shuts the view down meanwhile, as it does when it closes.
+					lock (string.Intern("DalroTo.StandIn.MachineState"))
+					{
+						refresh = Task.Run(() => engine.Verb(StandardVerbs.Refresh));
+						Dialogs.Wait<DalroTo.Common.UIComponents.FormProgress>();
+						var shutdown = Task.Run(() => engine.Run(view.ScopeNode, () =>
+							typeof(Microsoft.ManagementConsole.View).GetMethod("Shutdown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new SyncStatus() })));
+						Assert.True(shutdown.Wait(20000));
+					}
+					Assert.True(refresh.Wait(20000));
+					Assert.Empty(Rows(engine, view));
+				}
+			});
+		}
+
+		[Fact]
 		public void StartingAndStoppingVLayerChangeThePrinters()
 		{
 			Isolated.Run(() =>

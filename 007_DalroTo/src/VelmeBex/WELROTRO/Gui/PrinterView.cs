@@ -171,11 +171,12 @@ namespace DalroTo.VelmeBex.WELROTRO.Gui
         protected override void OnShutdown(SyncStatus status)
         {
             ((PVLViewNode)ScopeNode).RefreshEvent -= ControlRefresh;
-            // Waits until a running refresh has left RefreshPrinterList before the base shutdown
-            // tears the view down. The handler is unhooked first so no new refresh can start while
-            // this loop spins.
-            while (isRefreshDisabled)
-                Thread.Sleep(5);
+            // A running refresh is below this call on the same thread, in the message loop of its
+            // progress dialog, and can only finish after it returns: it is marked canceled, so it
+            // ends as a canceled refresh once its load is done. The handler is unhooked first so
+            // no new refresh can start.
+            if (isRefreshDisabled)
+                wasCanceled = true;
             base.OnShutdown(status);
         }
 
