@@ -20,6 +20,16 @@ namespace DalroTo.Tests
 
 		public string ConsoleFile { get { return Path.Combine(Folder, "DalroTo.msc"); } }
 
+		/// <summary>Makes this test's directory from the seed, changed as the test needs.</summary>
+		public void ChangeDirectory(Action<System.Xml.Linq.XElement> change)
+		{
+			var file = Path.Combine(Folder, "machines", "directory.xml");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			var directory = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed", "directory.xml"));
+			change(directory.Root);
+			directory.Save(file);
+		}
+
 		/// <summary>Sets a service's status (or removes the service, for null) in a machine's stand-in state.</summary>
 		public static void SetService(string machine, string name, string status)
 		{

@@ -103,14 +103,13 @@ namespace DalroTo.Tests
 		public void SendConfigurationWritesThePickedComputers()
 		{
 			// Print Servers and a second group hold each other: each group is walked once.
-			var file = System.IO.Path.Combine(Folder, "machines", "directory.xml");
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-			var directory = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed", "directory.xml"));
-			var group = directory.Root.Elements("object").Single(o => (string)o.Attribute("name") == "Print Servers");
-			group.Add(new XElement("member", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"));
-			directory.Root.Add(new XElement("object", new XAttribute("dn", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"), new XAttribute("class", "group"),
-				new XAttribute("name", "All Servers"), new XElement("member", (string)group.Attribute("dn"))));
-			directory.Save(file);
+			ChangeDirectory(directory =>
+			{
+				var group = directory.Elements("object").Single(o => (string)o.Attribute("name") == "Print Servers");
+				group.Add(new XElement("member", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"));
+				directory.Add(new XElement("object", new XAttribute("dn", "CN=All Servers,OU=Groups,DC=dalroto,DC=local"), new XAttribute("class", "group"),
+					new XAttribute("name", "All Servers"), new XElement("member", (string)group.Attribute("dn"))));
+			});
 			Isolated.Run(() =>
 			{
 				using (var engine = StartConsole())

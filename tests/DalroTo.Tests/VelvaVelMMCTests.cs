@@ -196,11 +196,8 @@ namespace DalroTo.Tests
 		public void SendingTheDefaultsReportsAComputerWhoseServicesCantBeReached()
 		{
 			// PRINTSRV3 is in the directory, but its services can't be reached.
-			var file = System.IO.Path.Combine(Folder, "machines", "directory.xml");
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-			var directory = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed", "directory.xml"));
-			directory.Root.Add(new XElement("object", new XAttribute("dn", "CN=PRINTSRV3,OU=Servers,DC=dalroto,DC=local"), new XAttribute("class", "computer"), new XAttribute("name", "PRINTSRV3")));
-			directory.Save(file);
+			ChangeDirectory(directory => directory.Add(new XElement("object", new XAttribute("dn", "CN=PRINTSRV3,OU=Servers,DC=dalroto,DC=local"),
+				new XAttribute("class", "computer"), new XAttribute("name", "PRINTSRV3"))));
 			Isolated.Run(() =>
 			{
 				using (var engine = StartConsole())
